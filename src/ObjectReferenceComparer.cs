@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using System.Linq.Expressions;
+
+public sealed class ObjectReferenceComparer : EqualityComparer<object>
+{
+    public override bool Equals(object x, object y)
+    {
+        // On object operands, == compares references and ignores Equals overrides.
+        return x == y;
+    }
+
+    public override int GetHashCode(object obj)
+    {
+        if (obj == null)
+            return 0;
+
+        return obj.GetHashCode();
+    }
+}
