@@ -24,7 +24,7 @@ public static class ApiClient
 
             using var clientVersionString = new HttpClient();
             clientVersionString.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-            using var request = new HttpRequestMessage(HttpMethod.Post, "https://update-server.example/VolumeHotKeys/Update/")
+            using var request = new HttpRequestMessage(HttpMethod.Post, MasterVolumeHotkeyController.Models.SettingsIO.UpdateServerUrl)
             {
                 Content = new FormUrlEncodedContent(formContent),
             };

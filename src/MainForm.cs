@@ -559,6 +559,14 @@ public static class WinApi
         return BitmapUtil.GetBitmap(iconSource, OsdRenderer.IconSize) ??
                IconExtractor.ExtractIconBitmap(iconSource, 0, OsdRenderer.IconSize);
     }
+
+    public static class Macros
+    {
+        /// <summary>
+        /// The high word of an X-button message's wParam: 1 for XButton1, 2 for XButton2.
+        /// </summary>
+        public static ushort GetXButtonWParam(IntPtr wParam) => (ushort)((wParam.ToInt64() >> 16) & 0xFFFF);
+    }
 }
 
 /// <summary>

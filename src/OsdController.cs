@@ -205,7 +205,7 @@ public sealed class OsdController {
             if (tap) {
                 // Redraws only when at least one app row ended up visible.
                 if (RebuildTracks()) {
-                    Show((WinApi.RoundToInt(mainForm.Audio.bap()), mainForm.Audio.bns()), true, false, false);
+                    Show((WinApi.RoundToInt(mainForm.Audio.MasterVolume()), mainForm.Audio.IsMuted()), true, false, false);
                 }
             }
         }
@@ -213,12 +213,12 @@ public sealed class OsdController {
         if (switchArrowSize > 0 && osdSettings.OSDVCkEnableSwitchSound && mainForm.DefaultDevice != null && mainForm.DeviceEntries.Count > 1) {
             // The hit area is the SlotWidth slot at the right edge, the same slot RenderOsd keeps
             // free of caption text. It spans the full switch-area height.
-            int xPos = Width - borderRadius - Resources.any - Resources.SlotWidth;
+            int xPos = Width - borderRadius - Resources.TextPadding - Resources.SlotWidth;
             int yPos = borderRadius + (Resources.SoundSwitchAreaHeight / 2);
             var tri = new System.Drawing.Rectangle(xPos, yPos - Resources.SoundSwitchAreaHeight / 2, Resources.SlotWidth, Resources.SoundSwitchAreaHeight);
 
             if (WinApi.IsPointInRect(tri.X, tri.Y, tri.Width, tri.Height, e.X, e.Y)) {
-                mainForm.SwitchToDevice(mainForm.FindNextDeviceId(), false);
+                mainForm.SetDefaultAudioDevice(mainForm.GetNextDeviceId(), false);
             }
         }
     }
@@ -284,9 +284,9 @@ public sealed class OsdController {
     /// </summary>
     private void ResetOnHide(bool collapse) {
         if (mainForm.Profiles != null) {
-            mainForm.Profiles.bdm();
-            mainForm.Profiles.bdo();
-            mainForm.Profiles.bdr();
+            mainForm.Profiles.StopAppVolumeUpTimer();
+            mainForm.Profiles.StopAppVolumeDownTimer();
+            mainForm.Profiles.StopSystemVolumeTimers();
         }
 
         if (osdSettings.OSDVCkExpandOSDOnRepeatedPress && !collapse) {
@@ -347,7 +347,7 @@ public sealed class OsdController {
 
         if (tap) {
             if (RebuildTracks()) {
-                Show((WinApi.RoundToInt(mainForm.Audio.bap()), mainForm.Audio.bns()), true, false, false);
+                Show((WinApi.RoundToInt(mainForm.Audio.MasterVolume()), mainForm.Audio.IsMuted()), true, false, false);
             }
         }
     }
@@ -355,12 +355,12 @@ public sealed class OsdController {
     public void RefreshHotkeyState() {
         if (mainForm.Profiles != null) {
             if (SelectedIndex >= 0) {
-                mainForm.Profiles.bdm();
-                mainForm.Profiles.bdo();
+                mainForm.Profiles.StopAppVolumeUpTimer();
+                mainForm.Profiles.StopAppVolumeDownTimer();
             }
             else if (SelectedIndex == -1) {
-                mainForm.Profiles.bdl();
-                mainForm.Profiles.bdn();
+                mainForm.Profiles.StopVolumeUpTimer();
+                mainForm.Profiles.StopVolumeDownTimer();
             }
         }
     }
@@ -405,15 +405,15 @@ public sealed class OsdController {
     }
 
     /// <summary>
-    /// Drops the entries keyed by session.z from both dictionaries, re-lays the rows, and redraws
+    /// Drops the entries keyed by session.GetSessionId() from both dictionaries, re-lays the rows, and redraws
     /// only if the OSD is visible.
     /// </summary>
     public void AddAppSession(AudioSessionInfo session) {
-        mainForm.Audio.bao(ref AppSessions, AppSessions.Where(m => m.Key == session.z));
-        RemoveTracks(ref AppTracks, AppTracks.Where(m => m.Key == session.z));
+        mainForm.Audio.RemoveSessions(ref AppSessions, AppSessions.Where(m => m.Key == session.GetSessionId()));
+        RemoveTracks(ref AppTracks, AppTracks.Where(m => m.Key == session.GetSessionId()));
         RebuildTracks();
         if (!IsOsdHidden()) {
-            Show((WinApi.RoundToInt(mainForm.Audio.bap()), mainForm.Audio.bns()), true, false, false);
+            Show((WinApi.RoundToInt(mainForm.Audio.MasterVolume()), mainForm.Audio.IsMuted()), true, false, false);
         }
     }
 
@@ -656,7 +656,7 @@ public sealed class OsdController {
                         smol = 0;
                     int iW = (int)((devConf.GetWidth() - smol) * devConf.GetScale());
                     int iH = (int)((devConf.GetHeight() - smol) * devConf.GetScale());
-                    int x = borderRadius + Resources.any;
+                    int x = borderRadius + Resources.TextPadding;
                     int y = borderRadius + (Resources.SoundSwitchAreaHeight / 2) - (iH / 2);
                     System.Drawing.Rectangle swImgRect = new System.Drawing.Rectangle(x, y, iW, iH);
                     // The device brush is shared, so its transform is reset before each paint.
@@ -667,20 +667,20 @@ public sealed class OsdController {
                     g.FillRectangle(devConf.GetBrush(), swImgRect);
                 }
                 else {
-                    System.Drawing.Rectangle shieldRect = new System.Drawing.Rectangle(borderRadius + Resources.any, borderRadius + (Resources.SoundSwitchAreaHeight / 2) - (OsdRenderer.IconHeight / 2), OsdRenderer.IconSize, OsdRenderer.IconHeight);
+                    System.Drawing.Rectangle shieldRect = new System.Drawing.Rectangle(borderRadius + Resources.TextPadding, borderRadius + (Resources.SoundSwitchAreaHeight / 2) - (OsdRenderer.IconHeight / 2), OsdRenderer.IconSize, OsdRenderer.IconHeight);
                     Resources.IconBrushMuted.ResetTransform();
                     Resources.IconBrushMuted.TranslateTransform(shieldRect.X, shieldRect.Y);
                     g.FillRectangle(Resources.IconBrushMuted, shieldRect);
                 }
             }
 
-            int x2 = borderRadius + Resources.any;
+            int x2 = borderRadius + Resources.TextPadding;
             if (!osdSettings.OSDVisuals.CkHideIcon)
                 x2 += OsdRenderer.IconSize + Resources.OsdSettings.OSDVisuals.NbSpacing2;
 
             // The caption gets the space between the icon and the arrow slot. With a switch
             // triangle size of 0, the slot and its spacing go back to the text.
-            int txtLen = Width - borderRadius - Resources.any - x2 - Resources.OsdSettings.OSDVisuals.NbSpacing2 - Resources.SlotWidth;
+            int txtLen = Width - borderRadius - Resources.TextPadding - x2 - Resources.OsdSettings.OSDVisuals.NbSpacing2 - Resources.SlotWidth;
             if (osdSettings.OSDVisuals.NbSoundSwitchTriangleSize == 0)
                 txtLen += Resources.OsdSettings.OSDVisuals.NbSpacing2 + Resources.SlotWidth;
             var swrect = new System.Drawing.Rectangle(x2, borderRadius + (Resources.SoundSwitchAreaHeight / 2) - (Resources.SlotHeight / 2), txtLen, Resources.SlotHeight);
@@ -691,8 +691,8 @@ public sealed class OsdController {
                 g.DrawString(devConf.GetCaption(), Resources.SecondaryFont, Resources.PrimaryBrush, swrect, Resources.EllipsisFormat);
 
             if (switchArrowSize > 0 && mainForm.DeviceEntries.Count > 1) {
-                // A right-pointing triangle; its tip ends at Width - borderRadius - Resources.any.
-                int xPos = Width - borderRadius - Resources.any - switchArrowSize;
+                // A right-pointing triangle; its tip ends at Width - borderRadius - Resources.TextPadding.
+                int xPos = Width - borderRadius - Resources.TextPadding - switchArrowSize;
                 int yPos = borderRadius + (Resources.SoundSwitchAreaHeight / 2);
                 g.FillPolygon(arrowBrush, new System.Drawing.Point[] { new System.Drawing.Point(xPos, yPos - switchArrowSize), new System.Drawing.Point(xPos, yPos + switchArrowSize), new System.Drawing.Point(xPos + switchArrowSize, yPos) });
             }
@@ -732,7 +732,7 @@ public sealed class OsdController {
     public void ReleaseResources() {
         Resources.DisposeBitmaps();
 
-        mainForm.Audio.bao(ref AppSessions, AppSessions.AsEnumerable());
+        mainForm.Audio.RemoveSessions(ref AppSessions, AppSessions.AsEnumerable());
         RemoveTracks(ref AppTracks, AppTracks.AsEnumerable());
 
         AppSessions.Clear();
@@ -814,14 +814,15 @@ public sealed class OsdController {
                 AppSessions[mainForm.LastModifiedAppName].SetIsHighlighted(true);
             }
 
-            // LINQ sorts are stable and each later OrderBy re-sorts the whole sequence, so axp is
-            // the primary key (descending), asu breaks ties (descending), and axm comes last
-            // (ascending). RebuildTracks takes rows in this dictionary's enumeration order, so the
-            // order built here is the on-screen row order.
+            // LINQ sorts are stable and each later OrderBy re-sorts the whole sequence, so the
+            // highlight is the primary key (descending), the time the session was first seen
+            // breaks ties (descending), and the name comes last (ascending). RebuildTracks takes
+            // rows in this dictionary's enumeration order, so the order built here is the
+            // on-screen row order.
             AppTracks = AppTracks
-                .OrderBy(m => m.Value.axm)
-                .OrderByDescending(m => m.Value.asu)
-                .OrderByDescending(m => m.Value.axp)
+                .OrderBy(m => m.Value.appSession.GetDisplayName())
+                .OrderByDescending(m => m.Value.appSession.GetProcessId())
+                .OrderByDescending(m => m.Value.appSession.GetIsHighlighted())
                 .ToDictionary(m => m.Key, m => m.Value);
 
             // The reordering invalidates the old indexes, so scroll and selection restart at the
@@ -834,7 +835,7 @@ public sealed class OsdController {
 
         // Always called with fromUpdate true, even when app volumes are off, so a pending update
         // gets cleared.
-        Show((WinApi.RoundToInt(mainForm.Audio.bap()), mainForm.Audio.bns()), true, false, true);
+        Show((WinApi.RoundToInt(mainForm.Audio.MasterVolume()), mainForm.Audio.IsMuted()), true, false, true);
     }
 
     private bool IsTrackStale(System.Collections.Generic.KeyValuePair<string, OsdVolumeSlider> entry) {

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using MasterVolumeHotkeyController.Models;
-using MasterVolumeHotkeyController.Models.SettingsIO;
 
 public sealed partial class OsdSettingsPanel : UserControl
 {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using MasterVolumeHotkeyController.Models;
-using MasterVolumeHotkeyController.Models.SettingsIO;
 
 public sealed partial class OsdSettingsPanel
 {
@@ -79,18 +78,18 @@ public sealed partial class OsdSettingsPanel
 
         // The fonts are read from the stored OSDVolumeSettings.OSDVisuals, not from the visuals
         // argument. A null or empty family keeps whatever font the panel already holds.
-        if (!string.IsNullOrEmpty(OSDVolumeSettings.OSDVisuals.FontFamily))
+        if (!string.IsNullOrEmpty(SettingsIO.OSDVolumeSettings.OSDVisuals.FontFamily))
         {
             // use font set on file
             if (osdFont != null) osdFont.Dispose();
-            osdFont = new Font(OSDVolumeSettings.OSDVisuals.FontFamily, OSDVolumeSettings.OSDVisuals.FontSize, OSDVolumeSettings.OSDVisuals.FontStyle);
+            osdFont = new Font(SettingsIO.OSDVolumeSettings.OSDVisuals.FontFamily, SettingsIO.OSDVolumeSettings.OSDVisuals.FontSize, SettingsIO.OSDVolumeSettings.OSDVisuals.FontStyle);
         }
 
-        if (!string.IsNullOrEmpty(OSDVolumeSettings.OSDVisuals.FontSmFamily))
+        if (!string.IsNullOrEmpty(SettingsIO.OSDVolumeSettings.OSDVisuals.FontSmFamily))
         {
             // use font set on file
             if (osdSmallFont != null) osdSmallFont.Dispose();
-            osdSmallFont = new Font(OSDVolumeSettings.OSDVisuals.FontSmFamily, OSDVolumeSettings.OSDVisuals.FontSmSize, OSDVolumeSettings.OSDVisuals.FontSmStyle);
+            osdSmallFont = new Font(SettingsIO.OSDVolumeSettings.OSDVisuals.FontSmFamily, SettingsIO.OSDVolumeSettings.OSDVisuals.FontSmSize, SettingsIO.OSDVolumeSettings.OSDVisuals.FontSmStyle);
         }
 
         // hide value text less than no notch
@@ -336,7 +335,7 @@ public sealed partial class OsdSettingsPanel
 
     private void BtnColors_Click(object sender, EventArgs e)
     {
-        mainForm.Profiles.bds();
+        mainForm.Profiles.Deactivate();
         var osdColors = new ColorSettingsForm(this);
         try
         {
@@ -350,7 +349,7 @@ public sealed partial class OsdSettingsPanel
             osdColors.Dispose();
         }
 
-        mainForm.Profiles.bdf();
+        mainForm.Profiles.HookHotkeys();
     }
 
     internal void ClearTooltip()

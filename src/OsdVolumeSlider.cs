@@ -101,21 +101,21 @@ public sealed class OsdVolumeSlider
         {
             // With the icon shown, the track starts after margin, icon and spacing; otherwise
             // right after the margin.
-            iTrackX = iClickableX + osdRenderer.ContentMargin + iIconWidthOriginal + _OSDVolumeSettings.OSDVisuals.NbSpacing2;
+            iTrackX = iClickableX + osdRenderer.TextPadding + iIconWidthOriginal + _OSDVolumeSettings.OSDVisuals.NbSpacing2;
         }
         else
         {
-            iTrackX = iClickableX + osdRenderer.ContentMargin;
+            iTrackX = iClickableX + osdRenderer.TextPadding;
         }
 
         if (!_OSDVolumeSettings.OSDVisuals.CkHideText)
         {
             // Leaves room on the right for the number slot when text is shown.
-            iTrackWidth = iClickableWidth - osdRenderer.ContentMargin - osdRenderer.SlotWidth - _OSDVolumeSettings.OSDVisuals.NbSpacing2 - iTrackX + iClickableX;
+            iTrackWidth = iClickableWidth - osdRenderer.TextPadding - osdRenderer.SlotWidth - _OSDVolumeSettings.OSDVisuals.NbSpacing2 - iTrackX + iClickableX;
         }
         else
         {
-            iTrackWidth = iClickableWidth - osdRenderer.ContentMargin - iTrackX + iClickableX;
+            iTrackWidth = iClickableWidth - osdRenderer.TextPadding - iTrackX + iClickableX;
         }
 
         // Keeps the track at least as wide as it is tall, which the rounded drawing needs for its
@@ -195,12 +195,12 @@ public sealed class OsdVolumeSlider
             if (_OSDVolumeSettings.OSDVCkUnmuteVolOnTrackbar)
             {
                 // Unmutes before setting the level so dragging brings sound back.
-                formOSDVol.Audio.AppVolumeSet(false, false, appSession, null);
+                formOSDVol.Audio.SetMute(false, false, appSession, null);
             }
-            formOSDVol.Audio.AppVolumeSet((decimal)newVolByTrackbar, false, appSession, false, true, null, !StartUpAppVolTrackbar, false);
+            formOSDVol.Audio.SetVolume((decimal)newVolByTrackbar, false, appSession, false, true, null, !StartUpAppVolTrackbar, false);
         }
         // Repaints the whole OSD with the current master state so every row reflects the change.
-        formOSDCont.ShowOsd(new ValueTuple<int, bool>(WinApi.RoundToInt(formOSDVol.Audio.GetMasterVolume()), formOSDVol.Audio.IsMuted()), false);
+        formOSDCont.ShowOsd(new ValueTuple<int, bool>(WinApi.RoundToInt(formOSDVol.Audio.MasterVolume()), formOSDVol.Audio.IsMuted()), false);
     }
 
     private void MouseDown(object sender, MouseEventArgs e)
@@ -218,7 +218,7 @@ public sealed class OsdVolumeSlider
         int width = iTrackWidth;
         // In absolute mode an app track is shortened to the master's share, e.g. 200px at master
         // 50 gives 100px, so the app's full range cannot exceed the master.
-        if (StartUpAppVolTrackbar && _OSDVolumeSettings.OSDVisuals.CkAppVolShowAbsValues) { width = (int)(iTrackWidth / (100d / WinApi.RoundToInt(formOSDVol.Audio.GetMasterVolume()))); }
+        if (StartUpAppVolTrackbar && _OSDVolumeSettings.OSDVisuals.CkAppVolShowAbsValues) { width = (int)(iTrackWidth / (100d / WinApi.RoundToInt(formOSDVol.Audio.MasterVolume()))); }
         int hitWidth = width;
         int hitHeight = iTrackHeight + iTrackMoveX * 2;
 
@@ -234,7 +234,7 @@ public sealed class OsdVolumeSlider
         }
 
         // trigger mouse mute feature
-        if (!_OSDVolumeSettings.OSDVisuals.CkHideIcon && WinApi.IsPointInRect(iClickableX + osdRenderer.ContentMargin, iTrackY + iClickableHeight / 2 - iIconHeightOriginal / 2 - iTrackMoveY, iIconWidthOriginal, iIconHeightOriginal + iTrackMoveY * 2, e.X, e.Y) && formOSDVol != null && formOSDVol.Audio != null)
+        if (!_OSDVolumeSettings.OSDVisuals.CkHideIcon && WinApi.IsPointInRect(iClickableX + osdRenderer.TextPadding, iTrackY + iClickableHeight / 2 - iIconHeightOriginal / 2 - iTrackMoveY, iIconWidthOriginal, iIconHeightOriginal + iTrackMoveY * 2, e.X, e.Y) && formOSDVol != null && formOSDVol.Audio != null)
         {
             if (appSession == null)
             {
@@ -244,7 +244,7 @@ public sealed class OsdVolumeSlider
             {
                 // Inverts the session's current mute state instead of keeping a local copy, so it
                 // stays in step with changes made elsewhere.
-                formOSDVol.Audio.AppVolumeSet(!appSession.GetVolumeControl().Mute, true, appSession, null);
+                formOSDVol.Audio.SetMute(!appSession.GetVolumeControl().Mute, true, appSession, null);
             }
         }
     }
@@ -254,20 +254,20 @@ public sealed class OsdVolumeSlider
         if (e.Button != MouseButtons.Left) { return; }
         if (!isActive) { return; }
 
-        if (isDragging && formOSDVol != null && formOSDVol.Audio != null && formOSDVol.Audio.Feedback != null)
+        if (isDragging && formOSDVol != null && formOSDVol.Audio != null && formOSDVol.Audio.TickSound != null)
         {
             // The feedback sound plays once per drag, on release, not on every move.
-            formOSDVol.Audio.Feedback.Play(null);
+            formOSDVol.Audio.TickSound.PlayTick(null);
         }
 
         if (_OSDVolumeSettings.OSDVCkChangeVolOnMouseRelease && isDragging)
         {
             if (MasterVolumeHotkeyController.Models.SettingsIO.OSDVolumeSettings.OSDVCkUnmuteVolOnTrackbar)
             {
-                formOSDVol.Audio.AppVolumeSet(false, false, appSession, null);
+                formOSDVol.Audio.SetMute(false, false, appSession, null);
             }
-            formOSDVol.Audio.AppVolumeSet((decimal)iNewVolumeByTrackbar, false, appSession, false, true, null, !StartUpAppVolTrackbar, false);
-            formOSDCont.ShowOsd(new ValueTuple<int, bool>(WinApi.RoundToInt(formOSDVol.Audio.GetMasterVolume()), formOSDVol.Audio.IsMuted()), false);
+            formOSDVol.Audio.SetVolume((decimal)iNewVolumeByTrackbar, false, appSession, false, true, null, !StartUpAppVolTrackbar, false);
+            formOSDCont.ShowOsd(new ValueTuple<int, bool>(WinApi.RoundToInt(formOSDVol.Audio.MasterVolume()), formOSDVol.Audio.IsMuted()), false);
         }
 
         // Clearing the pending value returns drawing to the live volume.
@@ -286,7 +286,7 @@ public sealed class OsdVolumeSlider
 
         if (StartUpAppVolTrackbar && !_OSDVolumeSettings.OSDVisuals.CkHideIcon)
         {
-            if (WinApi.IsPointInRect(iClickableX + osdRenderer.ContentMargin, iTrackY + iClickableHeight / 2 - iIconHeightOriginal / 2 - iTrackMoveY, iIconWidthOriginal, iIconHeightOriginal + iTrackMoveY * 2, e.X, e.Y))
+            if (WinApi.IsPointInRect(iClickableX + osdRenderer.TextPadding, iTrackY + iClickableHeight / 2 - iIconHeightOriginal / 2 - iTrackMoveY, iIconWidthOriginal, iIconHeightOriginal + iTrackMoveY * 2, e.X, e.Y))
             {
                 // Hover names apply only when names are not already drawn in the track.
                 if (_OSDVolumeSettings.OSDVisuals.CkAppVolShowNameOnHover && !_OSDVolumeSettings.OSDVisuals.CkAppVolShowNameInTrackbar && !ShowAppName)
@@ -304,7 +304,7 @@ public sealed class OsdVolumeSlider
                 // Repaints only when the hover state flips, not on every mouse move.
                 if (lastShowAppName != ShowAppName)
                 {
-                    osdRenderer.Style.Show(new ValueTuple<int, bool>(WinApi.RoundToInt(formOSDVol.Audio.GetMasterVolume()), formOSDVol.Audio.IsMuted()), true, false, false);
+                    osdRenderer.Style.Show(new ValueTuple<int, bool>(WinApi.RoundToInt(formOSDVol.Audio.MasterVolume()), formOSDVol.Audio.IsMuted()), true, false, false);
                 }
                 lastShowAppName = ShowAppName;
             }
@@ -318,7 +318,7 @@ public sealed class OsdVolumeSlider
                 return;
             }
             int width = iTrackWidth;
-            if (StartUpAppVolTrackbar && _OSDVolumeSettings.OSDVisuals.CkAppVolShowAbsValues) { width = (int)(iTrackWidth / (100d / WinApi.RoundToInt(formOSDVol.Audio.GetMasterVolume()))); }
+            if (StartUpAppVolTrackbar && _OSDVolumeSettings.OSDVisuals.CkAppVolShowAbsValues) { width = (int)(iTrackWidth / (100d / WinApi.RoundToInt(formOSDVol.Audio.MasterVolume()))); }
 
             int percentByCurrentDraggedPos = GetVolumeAt(iTrackX, iTrackY + iClickableHeight / 2 - iTrackHeight / 2 - iTrackMoveX, width, iTrackHeight + iTrackMoveX * 2, 100, 0, e);
             if (percentByCurrentDraggedPos >= 0 && formOSDVol != null && formOSDVol.Audio != null)
@@ -450,7 +450,7 @@ public sealed class OsdVolumeSlider
         {
             int iconInnerSizeWidth = (int)((iIconImageWidth - iconShrink) * fIconScale);
             int iconInnerSizeHeight = (int)((iIconImageHeight - iconShrink) * fIconScale);
-            int iconX = iClickableX + osdRenderer.ContentMargin;
+            int iconX = iClickableX + osdRenderer.TextPadding;
             int iconY = iTrackY + iClickableHeight / 2 - iconInnerSizeHeight / 2;
 
             // Apps with their own icon use the scaled per-session brushes; system sessions and
@@ -480,7 +480,7 @@ public sealed class OsdVolumeSlider
             }
             else
             {
-                Rectangle rectIcon = new Rectangle(iClickableX + osdRenderer.ContentMargin, iTrackY + iClickableHeight / 2 - iIconHeightOriginal / 2, iIconWidthOriginal, iIconHeightOriginal);
+                Rectangle rectIcon = new Rectangle(iClickableX + osdRenderer.TextPadding, iTrackY + iClickableHeight / 2 - iIconHeightOriginal / 2, iIconWidthOriginal, iIconHeightOriginal);
                 if (!Muted)
                 {
                     if (!appSession.GetIsSystem())
@@ -526,14 +526,14 @@ public sealed class OsdVolumeSlider
                 }
 
                 fillVolPen.Width = (float)dButtonWidth;
-                g.DrawLine(fillVolPen, new Point(iClickableX + osdRenderer.ContentMargin, iTrackY + iClickableHeight / 2 - iIconHeightOriginal / 2), new Point(iClickableX + osdRenderer.ContentMargin + OsdRenderer.IconSize - iconShrink, iTrackY + iClickableHeight / 2 - iIconHeightOriginal / 2 + OsdRenderer.IconHeight - iconShrink));
+                g.DrawLine(fillVolPen, new Point(iClickableX + osdRenderer.TextPadding, iTrackY + iClickableHeight / 2 - iIconHeightOriginal / 2), new Point(iClickableX + osdRenderer.TextPadding + OsdRenderer.IconSize - iconShrink, iTrackY + iClickableHeight / 2 - iIconHeightOriginal / 2 + OsdRenderer.IconHeight - iconShrink));
             }
         }
 
         // Draw Icon
         if (!StartUpAppVolTrackbar && (!_OSDVolumeSettings.OSDVisuals.CkHideIcon))
         {
-            int iconX = iClickableX + osdRenderer.ContentMargin;
+            int iconX = iClickableX + osdRenderer.TextPadding;
             int iconY = iTrackY + iClickableHeight / 2 - iIconHeightOriginal / 2;
 
             if (!Muted)
@@ -561,7 +561,7 @@ public sealed class OsdVolumeSlider
                 setTextValue = 99;
             }
             Rectangle rect4 = new Rectangle(
-                iClickableX + iClickableWidth - osdRenderer.ContentMargin - osdRenderer.SlotWidth,
+                iClickableX + iClickableWidth - osdRenderer.TextPadding - osdRenderer.SlotWidth,
                 iTrackY + iClickableHeight / 2 - osdRenderer.SlotHeight / 2,
                 osdRenderer.SlotWidth,
                 osdRenderer.SlotHeight);

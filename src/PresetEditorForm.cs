@@ -29,11 +29,11 @@ public sealed partial class PresetEditorForm : Form
         // Live devices are listed only when the audio layer is ready and knows the current device.
         // Otherwise the stored target or a placeholder is used.
         if (_MainForm.Audio != null && 
-           _MainForm.Audio.OutputDeviceEntries.Count > 0
-           && !string.IsNullOrEmpty(_MainForm.Audio.CurrentOutputDeviceID)
-           && _MainForm.Audio.OutputDeviceEntries.ContainsKey(_MainForm.Audio.CurrentOutputDeviceID))
+           _MainForm.Audio.Devices.Count > 0
+           && !string.IsNullOrEmpty(_MainForm.Audio.DefaultDeviceId)
+           && _MainForm.Audio.Devices.ContainsKey(_MainForm.Audio.DefaultDeviceId))
         {
-             var devs = _MainForm.Audio.wmCoreAudioOutputDevices();
+             var devs = _MainForm.Audio.GetSortedActiveDevices();
              for (int i = 0; i < devs.Count; i++)
              {
                  var dev = devs[i];
@@ -48,7 +48,7 @@ public sealed partial class PresetEditorForm : Form
                  // again below.
                  if ((string.IsNullOrEmpty(this.EditedPreset.SwitchToDeviceId) 
                      && _MainForm.DefaultDevice != null
-                     && _MainForm.DefaultDevice.GetDeviceId() == dev.ID) 
+                     && _MainForm.DefaultDevice.GetTitle() == dev.ID) 
                      || (!string.IsNullOrEmpty(this.EditedPreset.SwitchToDeviceId) 
                      && this.EditedPreset.SwitchToDeviceId  == dev.ID))
                  {

@@ -538,6 +538,12 @@ public sealed partial class VolumeController
 
                 MethodInvoker volUpdate = delegate
                 {
+                    // idc, not itm, is this device's own: itm is shared by every loop pass.
+                    if (idc == DefaultDeviceId)
+                    {
+                        MasterVolume((decimal)Devices[idc].AudioEndpointVolume.MasterVolumeLevelScalar * 100);
+                        host.VolumeSlider.SetValue(WinApi.RoundToInt(MasterVolume()));
+                    }
                 };
                 // Endpoint notifications arrive off the UI thread. Invoke marshals to the form,
                 // and the checks plus the catch avoid failing while the form closes.
@@ -622,8 +628,8 @@ public sealed partial class VolumeController
                 if (host != null)
                 {
                     // The slider gets the limit and the rounded level, e.g. 34.6 shows as 35.
-                    host.VolumeSlider.acs(host.GetMaxVolumeLimit());
-                    host.VolumeSlider.act(WinApi.RoundToInt(mvol));
+                    host.VolumeSlider.SetLimit(host.GetMaxVolumeLimit());
+                    host.VolumeSlider.SetValue(WinApi.RoundToInt(mvol));
                 }
             }
         }

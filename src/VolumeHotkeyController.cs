@@ -411,12 +411,12 @@ public sealed class VolumeHotkeyController
 
                         if (special.Preset.CkChangeMasterVol)
                         {
-                            // NudMasterVol is a percentage: 50 becomes 0.5.
-                            _mVolManager.SetVolumeLevel(special.Preset.NudMasterVol / 100, targetDevId);
+                            // The preset level is a percentage: 50 becomes 0.5.
+                            _mVolManager.SetVolumeLevel(PresetLevel(special.Preset) / 100, targetDevId);
                         }
                         if (special.Preset.CkChangeMasterMute)
                         {
-                            _mVolManager.SetDeviceMute(special.Preset.CkMasterMuteMode == MasterVolumeHotkeyController.Models.MuteMode.Mute, targetDevId);
+                            _mVolManager.SetDeviceMute(special.Preset.RadMasterVolMute, targetDevId);
                         }
                     }
                     if (special.Preset.CkSwitchDevice && !string.IsNullOrEmpty(special.Preset.SwitchToDeviceId))
@@ -442,11 +442,11 @@ public sealed class VolumeHotkeyController
 
                             if (special.Preset.CkChangeMasterVol)
                             {
-                                _mVolManager.SetVolumeLevel(special.Preset.NudMasterVol / 100, special.Preset.SwitchToDeviceId);
+                                _mVolManager.SetVolumeLevel(PresetLevel(special.Preset) / 100, special.Preset.SwitchToDeviceId);
                             }
                             if (special.Preset.CkChangeMasterMute)
                             {
-                                _mVolManager.SetDeviceMute(special.Preset.CkMasterMuteMode == MasterVolumeHotkeyController.Models.MuteMode.Mute, special.Preset.SwitchToDeviceId);
+                                _mVolManager.SetDeviceMute(special.Preset.RadMasterVolMute, special.Preset.SwitchToDeviceId);
                             }
                         }
                     }
@@ -511,8 +511,8 @@ public sealed class VolumeHotkeyController
                         if (mWindow.Overlay != null)
                         {
                             // Dynamic hotkeys
-                            if (keyPressed.Name ==   HotkeysConstants.KHkToggleOSD) mWindow.Overlay.CkDoSwitchMasterVolApp = true;
-                            if (keyPressed.Name == HotkeysConstants.KHkShowOSD) mWindow.Overlay.CkOsdForceShown = true;
+                            if (keyPressed.Name ==   HotkeysConstants.KHkToggleOSD) mWindow.Overlay.IsPaused = true;
+                            if (keyPressed.Name == HotkeysConstants.KHkShowOSD) mWindow.Overlay.IsSuspended = true;
                         }
 
                     }
@@ -523,8 +523,8 @@ public sealed class VolumeHotkeyController
                         if (mWindow.Overlay != null)
                         {
                             // Reset dynamic hotkeys
-                            if (keyPressed.Name == HotkeysConstants.KHkToggleOSD) mWindow.Overlay.CkDoSwitchMasterVolApp = false;
-                            if (keyPressed.Name == HotkeysConstants.KHkShowOSD) mWindow.Overlay.CkOsdForceShown = false;
+                            if (keyPressed.Name == HotkeysConstants.KHkToggleOSD) mWindow.Overlay.IsPaused = false;
+                            if (keyPressed.Name == HotkeysConstants.KHkShowOSD) mWindow.Overlay.IsSuspended = false;
                         }
                     }
                 }
@@ -552,13 +552,26 @@ public sealed class VolumeHotkeyController
         }
     }
 
+    /// <summary>
+    /// The level a preset applies, in percent: its value, or the current level raised or lowered
+    /// by it.
+    /// </summary>
+    private decimal PresetLevel(Preset preset)
+    {
+        if (preset.MasterVolumeMode == MasterVolumeMode.Increase)
+            return _mVolManager.MasterVolume() + preset.MasterVolume;
+        if (preset.MasterVolumeMode == MasterVolumeMode.Decrease)
+            return _mVolManager.MasterVolume() - preset.MasterVolume;
+        return preset.MasterVolume;
+    }
+
     private void UpdateOsdForeground()
     {
         if (_mVolManager.host.Osd != null && _mVolManager.host.Osd.Overlay != null)
         {
             // Foreground is allowed unless hiding on fullscreen is on and the foreground window is
             // fullscreen.
-            _mVolManager.host.Osd.Overlay.CkAllowForeground = !SettingsIO.OSDVolumeSettings.OSDVCkHideOnOtherFullscreen || !WinApi.IsForegroundFullScreen();
+            _mVolManager.host.Osd.Overlay.AllowFade = !SettingsIO.OSDVolumeSettings.OSDVCkHideOnOtherFullscreen || !WinApi.IsForegroundFullScreen();
         }
     }
 
@@ -578,7 +591,7 @@ public sealed class VolumeHotkeyController
     {
         if (SettingsIO.RadTickSoundOnCondition && SettingsIO.CkTickSoundOnPressed)
         {
-            _mVolManager.TickSound?.PlayTestSoundDevice(null);
+            _mVolManager.TickSound?.PlayTick(null);
         }
     }
 
@@ -586,12 +599,12 @@ public sealed class VolumeHotkeyController
     {
         if (SettingsIO.RadTickSoundOnCondition && SettingsIO.CkTickSoundOnRelease)
         {
-            _mVolManager.TickSound?.PlayTestSoundDevice(null);
+            _mVolManager.TickSound?.PlayTick(null);
         }
     }
 
     /// <summary>
-    /// The lookup key is the DeviceDisplay title, unless a non-empty deviceId is given. Unknown
+    /// The lookup key is the DefaultDevice title, unless a non-empty deviceId is given. Unknown
     /// keys fall back to the first entry. VolumeBehaviours must hold at least one entry, because
     /// callers use the result without a null check.
     /// </summary>
@@ -599,7 +612,7 @@ public sealed class VolumeHotkeyController
     {
         VolumeBehaviourSettings volBe = null;
 
-        string targetedId = _mVolManager?.host?.DeviceDisplay?.GetTitle();
+        string targetedId = _mVolManager?.host?.DefaultDevice?.GetTitle();
         if (!string.IsNullOrEmpty(deviceId))
         {
             targetedId = deviceId;
@@ -900,12 +913,12 @@ public sealed class VolumeHotkeyController
                     if (keyPressed.Name == HotkeysConstants.KHkToggleOSD)
                     {
                         notifier.Overlay.CkSkipSwitchSound = true;
-                        notifier.Overlay.CkDoSwitchMasterVolApp = false;
+                        notifier.Overlay.IsPaused = false;
                     }
 
                     if (keyPressed.Name == HotkeysConstants.KHkShowOSD)
                     {
-                        notifier.Overlay.CkOsdForceShown = false;
+                        notifier.Overlay.IsSuspended = false;
                     }
 
                     notifier.Overlay.SetOsdData(this, null);

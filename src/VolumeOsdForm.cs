@@ -99,6 +99,7 @@ public sealed class VolumeOsdForm : LayeredForm, IMessageFilter
     int fadeInterval = 10;
     public bool IsReady = true;
     public bool AllowFade = true;
+    public bool CkSkipSwitchSound;
     public bool IsInitialized = true;
     readonly int WmLButtonUp = 0x0202; // WM_LBUTTONUP
     readonly int WmLButtonDown = 0x0201; // WM_LBUTTONDOWN
@@ -366,7 +367,7 @@ public sealed class VolumeOsdForm : LayeredForm, IMessageFilter
 
         // With no entries, a fresh show still stops the timers but draws nothing and leaves the
         // window as it was.
-        if (renderer.Host.Entries.Count == 0)
+        if (renderer.Host.DeviceEntries.Count == 0)
             return;
 
         // A null argument keeps the previously stored data. The paint handler still receives the
@@ -384,6 +385,22 @@ public sealed class VolumeOsdForm : LayeredForm, IMessageFilter
         base.Show();
         if (!isFading)
             displayTimer.Start();
+    }
+
+    /// <summary>
+    /// Ends a hold from a hotkey: a null argument keeps the stored data, and a visible OSD runs the
+    /// full display interval again from now, then hides as usual.
+    /// </summary>
+    public void SetOsdData(object sender, object data)
+    {
+        if (data != null)
+            currentData = data;
+        if (Visible)
+        {
+            displayTimer.Stop();
+            fadeTimer.Stop();
+            displayTimer.Start();
+        }
     }
 
     public void StopTimersAndHide(bool state, bool hide)
