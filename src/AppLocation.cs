@@ -5,6 +5,6 @@ public static class AppLocation
 {
     public static string ResolveExecutablePath()
     {
-        return System.IO.Path.GetFullPath(System.Reflection.Assembly.GetEntryAssembly().Location);
+        return System.IO.Path.GetFullPath(System.Reflection.Assembly.GetExecutingAssembly().Location);
     }
 }

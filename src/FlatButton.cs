@@ -45,6 +45,18 @@ public sealed class FlatButton : Button
         Invalidate();
     }
 
+    protected override void OnGotFocus(EventArgs e)
+    {
+        base.OnGotFocus(e);
+        Invalidate();
+    }
+
+    protected override void OnLostFocus(EventArgs e)
+    {
+        base.OnLostFocus(e);
+        Invalidate();
+    }
+
     protected override void OnPaint(PaintEventArgs e)
     {
         Graphics graphics = e.Graphics;
@@ -53,10 +65,10 @@ public sealed class FlatButton : Button
         using (Brush backBrush = new SolidBrush(backColor))
             graphics.FillRectangle(backBrush, ClientRectangle);
 
-        // The form's default button (AcceptButton or the focused one) gets a border.
-        if (IsDefault)
+        // The focused button, the one Enter presses, gets a border.
+        if (Focused)
         {
-            using (Pen borderPen = new Pen(ThemeColors.BorderColor))
+            using (Pen borderPen = new Pen(ThemeColors.Gray150))
                 graphics.DrawRectangle(borderPen, 0, 0, Width - 1, Height - 1);
         }
 

@@ -229,7 +229,7 @@ public class MainForm : Form
         VolumeSlider.SetLimit(100);
         VolumeSlider.AddValueChanged((s, e) =>
         {
-            if (!sliderUpdating && Audio != null)
+            if (!sliderUpdating && Audio != null && VolumeSlider.GetValue() != WinApi.RoundToInt(Audio.MasterVolume()))
                 Audio.SetVolume(VolumeSlider.GetValue(), false, null, false, false, null, false, false);
         });
 

@@ -20,8 +20,7 @@ public sealed partial class MessageBoxHelper
         {
             using (var form = new MessageBoxForm())
             {
-                // The overloads pass an empty caption when none is given; the title then names the
-                // program.
+                // The overloads pass an empty caption when none is given; TitleText is shown then.
                 form.Text = string.IsNullOrEmpty(caption) ? TitleText : caption;
                 form.MessageText.Text = text;
                 form.defaultButton = defaultButton;

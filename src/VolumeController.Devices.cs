@@ -61,11 +61,11 @@ public sealed partial class VolumeController
             if (!string.IsNullOrEmpty(deviceId) && Devices.TryGetValue(deviceId, out device) && device != null)
             {
                 // The default device goes through ApplyDeviceVolume, so the cap, the cached level
-                // and mute-on-zero hold. Another device only gets its scalar.
+                // and mute-on-zero hold. Another device only gets its scalar, kept within 0–1.
                 if (deviceId == DefaultDeviceId)
                     ApplyDeviceVolume(device, level * 100, false);
                 else
-                    device.AudioEndpointVolume.MasterVolumeLevelScalar = (float)level;
+                    device.AudioEndpointVolume.MasterVolumeLevelScalar = (float)System.Math.Max(0, System.Math.Min(1, level));
             }
         }
         catch { }

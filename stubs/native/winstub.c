@@ -26,7 +26,7 @@
 typedef int BOOL;
 typedef uint16_t WCHAR;
 
-/* ---- X display: opened on first use, one call at a time (GetAsyncKeyState runs on pool threads) ---- */
+/* ---- X display: this library's own connection, one call at a time (GetAsyncKeyState runs on pool threads) ---- */
 
 static pthread_mutex_t x_lock = PTHREAD_MUTEX_INITIALIZER;
 static Display *dpy;
@@ -44,14 +44,40 @@ static int on_x_error(Display *d, XErrorEvent *e)
     return prev_handler ? prev_handler(d, e) : 0;
 }
 
-/* The caller holds x_lock. */
-static Display *display(void)
+/* Locks, opens the display on first use, brings the key map up to date and, until x_end, takes the X errors of this
+   connection (Xlib has one error handler per process; the one that was there gets every other error). */
+static Display *x_begin(void)
 {
-    if (!dpy && (dpy = XOpenDisplay(NULL)))
+    XEvent event;
+
+    pthread_mutex_lock(&x_lock);
+    if (!dpy)
     {
+        dpy = XOpenDisplay(NULL);
+    }
+    if (dpy)
+    {
+        x_failed = 0;
         prev_handler = XSetErrorHandler(on_x_error);
+        while (XPending(dpy))
+        {
+            XNextEvent(dpy, &event);
+            if (event.type == MappingNotify)
+            {
+                XRefreshKeyboardMapping(&event.xmapping);
+            }
+        }
     }
     return dpy;
+}
+
+static void x_end(void)
+{
+    if (dpy)
+    {
+        XSetErrorHandler(prev_handler);
+    }
+    pthread_mutex_unlock(&x_lock);
 }
 
 /* ---- virtual-key codes ---- */
@@ -115,6 +141,7 @@ static int vk_syms(unsigned vk, KeySym *sym)
             if (key_table[i].vk == vk)
             {
                 memcpy(sym, key_table[i].sym, sizeof key_table[i].sym);
+                break;
             }
         }
     }
@@ -193,8 +220,7 @@ short GetAsyncKeyState(int vk)
     int i, n, down = 0;
     Display *d;
 
-    pthread_mutex_lock(&x_lock);
-    if ((d = display()))
+    if ((d = x_begin()))
     {
         if (vk >= 1 && vk <= 6 && buttons[vk])
         {
@@ -210,7 +236,7 @@ short GetAsyncKeyState(int vk)
             }
         }
     }
-    pthread_mutex_unlock(&x_lock);
+    x_end();
     return down ? (short)0x8000 : 0;
 }
 
@@ -223,8 +249,7 @@ uint32_t MapVirtualKeyEx(uint32_t code, uint32_t type, void *hkl)
     uint32_t result = 0;
     Display *d;
 
-    pthread_mutex_lock(&x_lock);
-    if ((d = display()))
+    if ((d = x_begin()))
     {
         if (type == 0 && vk_syms(code, sym) && (kc = XKeysymToKeycode(d, sym[0])) >= 8)
         {
@@ -235,7 +260,7 @@ uint32_t MapVirtualKeyEx(uint32_t code, uint32_t type, void *hkl)
             result = sym_vk(XkbKeycodeToKeysym(d, (KeyCode)(code + 8), 0, 0));
         }
     }
-    pthread_mutex_unlock(&x_lock);
+    x_end();
     return result;
 }
 
@@ -251,12 +276,11 @@ void *GetKeyboardLayout(uint32_t thread)
     uintptr_t layout = 0;
     Display *d;
 
-    pthread_mutex_lock(&x_lock);
-    if ((d = display()) && XkbGetState(d, XkbUseCoreKbd, &state) == Success)
+    if ((d = x_begin()) && XkbGetState(d, XkbUseCoreKbd, &state) == Success)
     {
         layout = state.group + 1;
     }
-    pthread_mutex_unlock(&x_lock);
+    x_end();
     return (void *)layout;
 }
 
@@ -394,12 +418,11 @@ void *GetForegroundWindow(void)
     Window w = None;
     Display *d;
 
-    pthread_mutex_lock(&x_lock);
-    if ((d = display()))
+    if ((d = x_begin()))
     {
         w = foreground(d);
     }
-    pthread_mutex_unlock(&x_lock);
+    x_end();
     return (void *)w;
 }
 
@@ -408,12 +431,11 @@ BOOL SetForegroundWindow(void *hwnd)
     BOOL ok = 0;
     Display *d;
 
-    pthread_mutex_lock(&x_lock);
-    if ((d = display()))
+    if ((d = x_begin()))
     {
         ok = activate(d, (Window)hwnd);
     }
-    pthread_mutex_unlock(&x_lock);
+    x_end();
     return ok;
 }
 
@@ -423,8 +445,7 @@ void *SetActiveWindow(void *hwnd)
     Window previous = None;
     Display *d;
 
-    pthread_mutex_lock(&x_lock);
-    if ((d = display()))
+    if ((d = x_begin()))
     {
         previous = foreground(d);
         if (!activate(d, (Window)hwnd))
@@ -432,7 +453,7 @@ void *SetActiveWindow(void *hwnd)
             previous = None;
         }
     }
-    pthread_mutex_unlock(&x_lock);
+    x_end();
     return (void *)previous;
 }
 
@@ -445,8 +466,7 @@ BOOL GetWindowRect(void *hwnd, int32_t *rect)
     BOOL ok = 0;
     Display *d;
 
-    pthread_mutex_lock(&x_lock);
-    if ((d = display()) && XGetGeometry(d, (Window)hwnd, &root, &x, &y, &w, &h, &border, &depth)
+    if ((d = x_begin()) && XGetGeometry(d, (Window)hwnd, &root, &x, &y, &w, &h, &border, &depth)
         && XTranslateCoordinates(d, (Window)hwnd, root, 0, 0, &x, &y, &child))
     {
         rect[0] = x - (int)border;
@@ -455,7 +475,7 @@ BOOL GetWindowRect(void *hwnd, int32_t *rect)
         rect[3] = y + (int)(h + border);
         ok = 1;
     }
-    pthread_mutex_unlock(&x_lock);
+    x_end();
     return ok;
 }
 
@@ -466,8 +486,7 @@ int GetClassName(void *hwnd, char *name, int count)
     int length = 0;
     Display *d;
 
-    pthread_mutex_lock(&x_lock);
-    if ((d = display()) && count > 0 && XGetClassHint(d, (Window)hwnd, &hint) && hint.res_class)
+    if ((d = x_begin()) && count > 0 && XGetClassHint(d, (Window)hwnd, &hint) && hint.res_class)
     {
         length = (int)strlen(hint.res_class);
         if (length >= count)
@@ -485,7 +504,7 @@ int GetClassName(void *hwnd, char *name, int count)
     {
         XFree(hint.res_class);
     }
-    pthread_mutex_unlock(&x_lock);
+    x_end();
     return length;
 }
 
@@ -495,12 +514,11 @@ uint32_t GetWindowThreadProcessId(void *hwnd, uint32_t *process_id)
     long pid = 0;
     Display *d;
 
-    pthread_mutex_lock(&x_lock);
-    if ((d = display()))
+    if ((d = x_begin()))
     {
         pid = window_pid(d, (Window)hwnd);
     }
-    pthread_mutex_unlock(&x_lock);
+    x_end();
     if (process_id)
     {
         *process_id = (uint32_t)pid;
@@ -655,7 +673,7 @@ static int image_slot(void *image)
     int i;
     for (i = 0; i < 64; i++)
     {
-        if (image && images[i] == image)
+        if (images[i] == image)
         {
             return i;
         }
@@ -713,7 +731,7 @@ BOOL DeleteObject(void *object)
     {
         held |= dcs[i].used && dcs[i].selected == object;
     }
-    if ((slot = image_slot(object)) >= 0 && !held && gdiplus())
+    if (object && (slot = image_slot(object)) >= 0 && !held && gdiplus())
     {
         gdip_dispose(object);
         images[slot] = NULL;
@@ -767,7 +785,7 @@ BOOL UpdateLayeredWindow(void *hwnd, void *hdc_dst, void *dst_point, void *size,
 
     pthread_mutex_lock(&table_lock);
     image = (i = dc_slot(hdc_src)) >= 0 ? dcs[i].selected : NULL;
-    if (dir && *dir && image_slot(image) >= 0 && gdiplus())
+    if (dir && *dir && image && image_slot(image) >= 0 && gdiplus())
     {
         mkdir(dir, 0777);
         snprintf(path, sizeof path, "%s/frame-%lld.png", dir, (long long)(intptr_t)hwnd);

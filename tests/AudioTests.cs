@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using MasterVolumeHotkeyController.Models;
+using NAudio.Wave;
+using Xunit;
+
+/// <summary>
+/// The program's own audio code on the stand-in devices: outside changes, device state, the tick
+/// sound and presets on another device.
+/// </summary>
+public class AudioTests
+{
+    [Fact]
+    public void StepAfterAnOutsideChangeStartsFromTheOutsideLevel()
+    {
+        using (var app = new TestApp(() =>
+        {
+            SettingsIO.HkVolumeIncrease = TestApp.Keys(HotkeysConstants.KHkVolumeIncrease, Keys.F5);
+            SettingsIO.VolumeBehaviours[TestApp.Speakers] = new VolumeBehaviourSettings { NbVolumeSharpSteps = 5 };
+        }).Start())
+        {
+            app.EditState(TestApp.Speakers, 2, "0.7");
+            TestApp.WaitFor(() => app.Form.Audio.MasterVolume() == 70m && app.Form.VolumeSlider.GetValue() == 70);
+            TestApp.Press("F5");
+            TestApp.WaitFor(() => Math.Abs(app.Level(TestApp.Speakers) - 0.75f) < 0.001f);
+        }
+    }
+
+    [Fact]
+    public void DeviceLeavingTheActiveStateLeavesTheDevices()
+    {
+        using (var app = new TestApp().Start())
+        {
+            app.EditState(TestApp.Headphones, 5, "unplugged");
+            TestApp.WaitFor(() => !app.Form.Audio.Devices.ContainsKey(TestApp.Headphones) && !app.Form.Audio.TickSound.Devices.ContainsKey(TestApp.Headphones));
+            Assert.Single(app.Form.DeviceEntries);
+            app.EditState(TestApp.Headphones, 5, "active");
+            TestApp.WaitFor(() => app.Form.Audio.Devices.ContainsKey(TestApp.Headphones) && app.Form.DeviceEntries.Count == 2);
+        }
+    }
+
+    [Fact]
+    public void TickPlaysTheScaledSoundOncePerTickOnTheDefaultDevice()
+    {
+        string tick = Path.GetTempFileName() + ".wav";
+        using (var writer = new WaveFileWriter(tick, WaveFormat.CreateIeeeFloatWaveFormat(44100, 2)))
+            writer.WriteSamples(Enumerable.Repeat(0.5f, 2000).ToArray(), 0, 2000);
+        using (var app = new TestApp(() =>
+        {
+            SettingsIO.CkTickSoundEnabled = true;
+            SettingsIO.TbTickSoundFilePath = tick;
+            SettingsIO.TrackTickSoundVolume = 50;
+        }).Start())
+        {
+            TestApp.Run(() => app.Form.Audio.TickSound.PlayTick(null));
+            Thread.Sleep(400);
+            TestApp.Run(() => app.Form.Audio.TickSound.PlayTick(null));
+            Thread.Sleep(600);
+            string output = Path.Combine(app.Folder, TestApp.Speakers.Replace(':', '_') + ".wav");
+            using (var reader = new WaveFileReader(output))
+            {
+                var samples = new float[reader.SampleCount * reader.WaveFormat.Channels];
+                int read = reader.ToSampleProvider().Read(samples, 0, samples.Length);
+                Assert.Equal(4000, samples.Take(read).Count(s => Math.Abs(s - 0.25f) < 0.0001f));
+                Assert.Equal(0, samples.Take(read).Count(s => s != 0 && Math.Abs(s - 0.25f) >= 0.0001f));
+            }
+            Assert.False(File.Exists(Path.Combine(app.Folder, TestApp.Headphones.Replace(':', '_') + ".wav")));
+        }
+    }
+
+    [Fact]
+    public void PresetOnAnotherDeviceSetsThatDevicesLevelAndMute()
+    {
+        using (var app = new TestApp(() =>
+        {
+            var special = new SpecialHotkey { CkSpcRunPreset = true, Preset = new Preset { CkSwitchDevice = true, SwitchToDeviceId = TestApp.Headphones, CkChangeMasterVol = true, MasterVolume = 40, CkChangeMasterMute = true, RadMasterVolMute = true } };
+            special.Hotkey.Keys.Add(new HotkeyKey { Key = Keys.F12 });
+            SettingsIO.SpecialHotkeys.Add(special);
+        }).Start())
+        {
+            TestApp.Press("F12");
+            TestApp.WaitFor(() => app.Form.Audio.DefaultDeviceId == TestApp.Headphones);
+            Assert.Equal(0.4f, app.Level(TestApp.Headphones), 3);
+            Assert.True(app.Muted(TestApp.Headphones));
+            Assert.Equal(0.5f, app.Level(TestApp.Speakers), 3);
+            Assert.False(app.Muted(TestApp.Speakers));
+        }
+    }
+}
