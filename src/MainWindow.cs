@@ -234,6 +234,7 @@ public class MainForm : Form
         });
 
         var tabs = new TabControl { Dock = DockStyle.Fill };
+        tabs.SelectedIndexChanged += (s, e) => osdPanel.ClearTooltip();
         var save = new FlatButton { Name = "BtnSave", Text = "Save", Dock = DockStyle.Bottom, Height = 30 };
         save.Click += (s, e) => SaveSettings();
         Controls.Add(tabs);
@@ -292,7 +293,7 @@ public class MainForm : Form
             string name = property.Name;
             page.Controls.Add(new Label { Text = name, AutoSize = true });
             var button = new FlatButton { Name = name, Width = 300 };
-            button.Click += (s, e) => StartRecording(hk => { hk.Name = ((Hotkey)property.GetValue(null)).Name; editedHotkeys[name] = hk; button.Text = WinApi.HotkeyToString(hk); });
+            button.Click += (s, e) => StartRecording(button, hk => { hk.Name = ((Hotkey)property.GetValue(null)).Name; editedHotkeys[name] = hk; button.Text = WinApi.HotkeyToString(hk); });
             hotkeyButtons[name] = button;
             page.Controls.Add(button);
             page.SetFlowBreak(button, true);
@@ -494,16 +495,30 @@ public class MainForm : Form
     #region Hotkey recording and special hotkeys
 
     /// <summary>
-    /// Records keys and mouse buttons until none is pressed for a moment; each change goes to the
-    /// target. The hotkeys are off meanwhile, so recording a hotkey does not run it.
+    /// Records keys and mouse buttons while the pointer stays on the button, until nothing is
+    /// pressed for a moment; each change goes to the target. The hotkeys are off meanwhile, so
+    /// recording a hotkey does not run it.
     /// </summary>
-    private void StartRecording(Action<Hotkey> target)
+    private void StartRecording(Control button, Action<Hotkey> target)
     {
         StopRecording();
         Profiles.Deactivate();
         recordTarget = target;
-        hotkeyRecorder = new HotkeyMessageFilter();
-        hotkeyRecorder.AddHandler(hk => { recordTarget?.Invoke(hk); recordTimer.Stop(); recordTimer.Start(); });
+        var recorder = new HotkeyMessageFilter();
+        hotkeyRecorder = recorder;
+        recorder.AddHandler(hk =>
+        {
+            if (!button.RectangleToScreen(button.ClientRectangle).Contains(Cursor.Position))
+            {
+                // The filter list is being walked now, so the filter is taken out afterwards.
+                recordTarget = null;
+                BeginInvoke(new Action(() => { if (hotkeyRecorder == recorder) StopRecording(); }));
+                return;
+            }
+            recordTarget?.Invoke(hk);
+            recordTimer.Stop();
+            recordTimer.Start();
+        });
         Application.AddMessageFilter(hotkeyRecorder);
         recordTimer.Start();
     }
@@ -551,7 +566,7 @@ public class MainForm : Form
         {
             SpecialHotkey special = SelectedSpecial;
             if (special != null)
-                StartRecording(hk => { special.Hotkey.Keys = hk.Keys; specialList.Items[specialList.Items.Cast<HotkeyListItem>().ToList().FindIndex(i => i.Binding == special)] = new HotkeyListItem { Binding = special }; });
+                StartRecording(record, hk => { special.Hotkey.Keys = hk.Keys; specialList.Items[specialList.Items.Cast<HotkeyListItem>().ToList().FindIndex(i => i.Binding == special)] = new HotkeyListItem { Binding = special }; });
         };
         editPreset.Click += (s, e) =>
         {
