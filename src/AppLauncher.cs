@@ -6,6 +6,7 @@ internal static class AppLauncher
     [STAThread]
     private static void Main()
     {
+        AssemblyResolver.RegisterResolver();
         string guidStr = ((System.Runtime.InteropServices.GuidAttribute)System.Reflection.Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), false).GetValue(0)).Value.ToString();
 
         string mutex_id = StringLookup.LookupString(-1523886838) + guidStr;

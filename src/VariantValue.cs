@@ -68,11 +68,11 @@ public struct VariantValue
     {
         switch ((VarEnum)vt)
         {
-            case VarEnum.VT_I1: return this.bVal;
+            case VarEnum.VT_I1: return this.cVal;
             case VarEnum.VT_I2: return this.iVal;
             case VarEnum.VT_I4: return this.lVal;
             case VarEnum.VT_I8: return this.hVal;
-            case VarEnum.VT_INT: return this.iVal;
+            case VarEnum.VT_INT: return this.lVal;
             case VarEnum.VT_UI4: return this.ulVal;
             case VarEnum.VT_LPWSTR: return Marshal.PtrToStringUni(pwszVal);
             case VarEnum.VT_BLOB: return this.ReadBlobBytes();

@@ -89,4 +89,17 @@ public class AudioTests
             Assert.False(app.Muted(TestApp.Speakers));
         }
     }
+
+    [Theory]
+    [InlineData(System.Runtime.InteropServices.VarEnum.VT_I1, (sbyte)-2)]
+    [InlineData(System.Runtime.InteropServices.VarEnum.VT_INT, 100000)]
+    public void PropertyValueReadsItsTypesWidth(System.Runtime.InteropServices.VarEnum type, object expected)
+    {
+        // The value fields overlap, so the 32-bit field holds the bytes every type reads.
+        object value = new VariantValue();
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        typeof(VariantValue).GetField("vt", flags).SetValue(value, (short)type);
+        typeof(VariantValue).GetField("lVal", flags).SetValue(value, Convert.ToInt32(expected));
+        Assert.Equal(expected, ((VariantValue)value).GetValue());
+    }
 }
