@@ -124,7 +124,7 @@ public class MainForm : Form
     /// </summary>
     public string GetNextDeviceId()
     {
-        List<string> ids = Audio.GetSortedActiveDevices().Select(d => d.ID).ToList();
+        List<string> ids = DeviceEntries.Select(d => d.GetTitle()).ToList();
         if (ids.Count == 0)
             return null;
         return ids[(ids.IndexOf(Audio.DefaultDeviceId) + 1) % ids.Count];
@@ -314,8 +314,7 @@ public class MainForm : Form
 
     private VolumeBehaviourSettings SelectedBehaviour()
     {
-        string id = (OutputDeviceSelector?.SelectedItem as DDSoundOuputDeviceEntry)?.ID;
-        return id != null && VolumeBehaviours.ContainsKey(id) ? VolumeBehaviours[id] : VolumeBehaviours.Values.First();
+        return Profiles.GetVolumeBehaviour((OutputDeviceSelector.SelectedItem as DDSoundOuputDeviceEntry)?.ID);
     }
 
     /// <summary>
@@ -402,12 +401,20 @@ public class MainForm : Form
     }
 
     /// <summary>
+    /// The controls of the settings the type holds; the mode radios stand for VolumeBehaviourMode.
+    /// </summary>
+    private IEnumerable<KeyValuePair<string, Control>> ControlsOf(Type type)
+    {
+        return settingControls.Where(p => type.GetMember(p.Key).Length > 0 || type == typeof(VolumeBehaviourSettings) && Enum.IsDefined(typeof(VolumeBehaviourMode), p.Key));
+    }
+
+    /// <summary>
     /// Shows the stored values of every setting of the type in its control.
     /// </summary>
     private void LoadSettings(Type type)
     {
         object owner = settingOwners[type]?.Invoke();
-        foreach (KeyValuePair<string, Control> pair in settingControls.Where(p => type.GetMember(p.Key).Length > 0 || type == typeof(VolumeBehaviourSettings) && Enum.IsDefined(typeof(VolumeBehaviourMode), p.Key)))
+        foreach (KeyValuePair<string, Control> pair in ControlsOf(type))
         {
             object value = GetSetting(type, owner, pair.Key);
             switch (pair.Value)
@@ -425,7 +432,7 @@ public class MainForm : Form
     private void ReadSettings(Type type)
     {
         object owner = settingOwners[type]?.Invoke();
-        foreach (KeyValuePair<string, Control> pair in settingControls.Where(p => type.GetMember(p.Key).Length > 0 || type == typeof(VolumeBehaviourSettings) && Enum.IsDefined(typeof(VolumeBehaviourMode), p.Key)))
+        foreach (KeyValuePair<string, Control> pair in ControlsOf(type))
         {
             object value = null;
             switch (pair.Value)
