@@ -18,6 +18,7 @@ public sealed class DecimalSpinner : Panel
     private bool _DownHover;
     private Timer _HoldTimer;
     private bool _Holding;
+    private bool _Typing;
 
     decimal _Value;
     int _DecimalPlaces;
@@ -46,6 +47,7 @@ public sealed class DecimalSpinner : Panel
 
         _TextBox.TextChanged += TextBox_TextChanged;
         _TextBox.KeyDown += TextBox_KeyDown;
+        _TextBox.Leave += TextBox_Leave;
         Controls.Add(_TextBox);
 
         MouseClick += Panel_MouseClick;
@@ -76,8 +78,15 @@ public sealed class DecimalSpinner : Panel
 
     void TextBox_TextChanged(object sender, EventArgs e)
     {
-        // Each edit is parsed and rewritten at once, so typed text becomes the clamped value in
-        // fixed-decimal format.
+        // Each edit is parsed and taken as the clamped value at once, but the text is left as typed;
+        // Enter or leaving the box rewrites it in fixed-decimal format.
+        _Typing = true;
+        EnforceBounds();
+        _Typing = false;
+    }
+
+    void TextBox_Leave(object sender, EventArgs e)
+    {
         EnforceBounds();
     }
 
@@ -293,6 +302,7 @@ public sealed class DecimalSpinner : Panel
     {
         // With 4 decimal places, a value of 5 shows as "5.0000". Formatting and TryParse both use
         // the current culture.
+        if (_Typing) return;
         _TextBox.Text = GetCurrentValue().ToString($"F{(GetDecimalPlaces())}");
     }
 
@@ -413,6 +423,7 @@ public sealed class DecimalSpinner : Panel
 
             _TextBox.TextChanged -= TextBox_TextChanged;
             _TextBox.KeyDown -= TextBox_KeyDown;
+            _TextBox.Leave -= TextBox_Leave;
             this.MouseClick -= Panel_MouseClick;
             this.MouseDown -= GlobalMouseDown;
             this.MouseUp -= GlobalMouseUp;

@@ -94,7 +94,9 @@ public class MainForm : Form
         SelectFirstDevice();
 
         string show = selectDefault || selected == null ? Audio.DefaultDeviceId : selected;
-        var item = OutputDeviceSelector.Items.Cast<DDSoundOuputDeviceEntry>().FirstOrDefault(d => d.ID == show);
+        // A previously selected device that is gone gives way to the default device.
+        var items = OutputDeviceSelector.Items.Cast<DDSoundOuputDeviceEntry>();
+        var item = items.FirstOrDefault(d => d.ID == show) ?? items.FirstOrDefault(d => d.ID == Audio.DefaultDeviceId);
         if (item != null)
             OutputDeviceSelector.SelectedItem = item;
     }

@@ -10,8 +10,12 @@ public sealed partial class VolumeController
     /// <param name="role">The role the device became the default for.</param>
     private void HandleDefaultDeviceChange(string deviceId, Role role)
     {
-        // Maps the notified Role onto DefaultRole the same way OnDefaultDeviceChanged maps the
-        // active role, so only a change for the active role reloads the level.
+        // Only the role the program uses goes on: Windows notifies each role in turn, and a call
+        // for another role would take the new id without reloading, so the matching call that
+        // follows would be skipped as unchanged.
+        if (role != WinApi.GetAudioRole())
+            return;
+
         var flow = DefaultRole.None;
         if (role == Role.Console)
             flow = DefaultRole.Console;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -35,8 +36,9 @@ namespace MasterVolumeHotkeyController.Models
         public static Hotkey HkWinVolumeMixer { get; set; }
         public static List<SpecialHotkey> SpecialHotkeys { get; set; }
         public static Dictionary<string, VolumeBehaviourSettings> VolumeBehaviours { get; set; }
-        // Where ApiClient asks for updates; UPDATE_SERVER_URL points a run at another server.
-        public static string UpdateServerUrl { get; set; }
+        // Where ApiClient asks for updates; UPDATE_SERVER_URL points a run at another server. It is
+        // read at each use and, having no setter, is not stored with the settings.
+        public static string UpdateServerUrl => Environment.GetEnvironmentVariable("UPDATE_SERVER_URL") ?? "https://update-server.example/VolumeHotKeys/Update/";
 
         static SettingsIO()
         {
@@ -69,12 +71,11 @@ namespace MasterVolumeHotkeyController.Models
             HkWinVolumeMixer = new Hotkey { Name = HotkeysConstants.KHkWinVolumeMixer };
             SpecialHotkeys = new List<SpecialHotkey>();
             VolumeBehaviours = new Dictionary<string, VolumeBehaviourSettings> { { string.Empty, new VolumeBehaviourSettings() } };
-            UpdateServerUrl = Environment.GetEnvironmentVariable("UPDATE_SERVER_URL") ?? "https://update-server.example/VolumeHotKeys/Update/";
         }
 
         private static readonly JsonSerializer Serializer = JsonSerializer.Create(new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
 
-        private static IEnumerable<PropertyInfo> Stored => typeof(SettingsIO).GetProperties(BindingFlags.Public | BindingFlags.Static);
+        private static IEnumerable<PropertyInfo> Stored => typeof(SettingsIO).GetProperties(BindingFlags.Public | BindingFlags.Static).Where(p => p.CanWrite);
 
         public static void Load()
         {
