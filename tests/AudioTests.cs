@@ -90,6 +90,56 @@ public class AudioTests
         }
     }
 
+    [Fact]
+    public void DeviceListFollowsTheDefaultOfTheUsedRoleAndFallsBackWhenItIsDisabled()
+    {
+        using (var app = new TestApp(() => SettingsIO.DeviceRole = 1).Start())
+        {
+            Func<string> listed = () => (app.Form.OutputDeviceSelector.SelectedItem as DDSoundOuputDeviceEntry)?.ID;
+            File.WriteAllText(app.StatePath, File.ReadAllText(app.StatePath).Replace("0.5 | false | console,multimedia,communications", "0.5 | false | -").Replace("0.3 | false | -", "0.3 | false | console,multimedia,communications"));
+            TestApp.WaitFor(() => app.Form.Audio.DefaultDeviceId == TestApp.Headphones && listed() == TestApp.Headphones);
+            app.EditState(TestApp.Headphones, 5, "disabled");
+            TestApp.WaitFor(() => app.Form.Audio.DefaultDeviceId == TestApp.Speakers && listed() == TestApp.Speakers);
+        }
+    }
+
+    [Fact]
+    public void AppSessionEndedOutsideLeavesTheOsdRows()
+    {
+        using (var app = new TestApp(() =>
+        {
+            SettingsIO.HkVolumeIncrease = TestApp.Keys(HotkeysConstants.KHkVolumeIncrease, Keys.F5);
+            SettingsIO.OSDVolumeSettings.OSDVisuals.NbHideIn = 5000;
+        }).Start())
+        {
+            TestApp.Press("F5");
+            TestApp.WaitFor(() => app.Form.Osd.AppTracks.Count == 1 && app.OsdVisible);
+            File.WriteAllLines(app.StatePath, File.ReadAllLines(app.StatePath).Where(line => !line.StartsWith("session " + TestApp.Speakers)));
+            TestApp.WaitFor(() => app.Form.Osd.AppTracks.Count == 0 && app.Form.Osd.AppSessions.Count == 0);
+        }
+    }
+
+    [Fact]
+    public void EnumeratorGivesTheDefaultDeviceOfEachRoleAndThrowsForAnUnknownId()
+    {
+        using (var app = new TestApp())
+        {
+            app.EditState(TestApp.Speakers, 4, "console,multimedia");
+            app.EditState(TestApp.Headphones, 4, "communications");
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            Func<object, string> id = wrapper =>
+            {
+                object endpoint = wrapper.GetType().GetFields(flags).Single().GetValue(wrapper);
+                return (string)endpoint.GetType().GetField("Id").GetValue(endpoint);
+            };
+            var enumerator = new AudioDeviceEnumerator();
+            Assert.Equal(TestApp.Speakers, id(enumerator.GetDevice(AudioStateInfo.Render, AudioRole.Console)));
+            Assert.Equal(TestApp.Speakers, id(enumerator.GetDevice(AudioStateInfo.Render, DeviceRole2.Multimedia)));
+            Assert.Equal(TestApp.Headphones, id(enumerator.GetDevice(AudioStateInfo.Render, AudioRole.Communications)));
+            Assert.Throws<System.Runtime.InteropServices.COMException>(() => enumerator.GetDevice("unknown"));
+        }
+    }
+
     [Theory]
     [InlineData(System.Runtime.InteropServices.VarEnum.VT_I1, (sbyte)-2)]
     [InlineData(System.Runtime.InteropServices.VarEnum.VT_INT, 100000)]

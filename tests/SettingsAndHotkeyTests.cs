@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using MasterVolumeHotkeyController.Models;
@@ -113,6 +114,24 @@ public class SettingsAndHotkeyTests
             SettingsIO.SpecialHotkeys[0].Preset.MasterVolume = 5;
             TestApp.Press("F12");
             TestApp.WaitFor(() => Math.Abs(app.Level(TestApp.Speakers) - 0.35f) < 0.001f);
+        }
+    }
+
+    [Fact]
+    public void NumberTypedIntoASpinnerIsTheValueTaken()
+    {
+        using (var app = new TestApp().Start())
+        {
+            var typed = TestApp.Run(() =>
+            {
+                var spinner = (DecimalSpinner)app.Form.Controls.Find("NbVolumeSharpSteps", true).First();
+                var box = spinner.Controls.OfType<TextBox>().Single();
+                box.SelectAll();
+                box.SelectedText = "2";
+                box.SelectedText = "5";
+                return (spinner.GetCurrentValue(), box.Text);
+            });
+            Assert.Equal((25m, "25"), typed);
         }
     }
 }
