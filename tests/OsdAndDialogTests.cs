@@ -2,13 +2,15 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using MasterVolumeHotkeyController.Models;
 using Xunit;
 
 /// <summary>
-/// The OSD's colours and rows, hotkey recording, and the message box.
+/// The OSD's colours, rows, toggle key and mouse, the preset and hybrid dialogs, hotkey recording,
+/// and the message box.
 /// </summary>
 public class OsdAndDialogTests
 {
@@ -123,6 +125,131 @@ public class OsdAndDialogTests
             {
                 TestApp.Xdotool("keyup Left");
             }
+        }
+    }
+
+    private static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
+
+    /// <summary>
+    /// Clicks a button on a page of the main window, as a user would after choosing its page; the
+    /// dialog it opens runs modal on the UI thread, so the click is posted and the dialog awaited.
+    /// </summary>
+    private static T OpenDialog<T>(TestApp app, string button) where T : Form
+    {
+        app.Form.BeginInvoke(new Action(() =>
+        {
+            Button click = Find<Button>(app.Form, button);
+            var page = (TabPage)click.Parent.Parent;
+            ((TabControl)page.Parent).SelectedTab = page;
+            click.PerformClick();
+        }));
+        T dialog = null;
+        TestApp.WaitFor(() => (dialog = Application.OpenForms.OfType<T>().FirstOrDefault()) != null && dialog.Visible);
+        return dialog;
+    }
+
+    [Fact]
+    public void PresetEditorOkStoresTheEditedPresetInTheSpecialHotkey()
+    {
+        using (var app = new TestApp(() => SettingsIO.SpecialHotkeys.Add(new SpecialHotkey { CkSpcRunPreset = true })).Start())
+        {
+            TestApp.Run(() => Find<ListBox>(app.Form, "LstSpecialHotkeys").SelectedIndex = 0);
+            PresetEditorForm editor = OpenDialog<PresetEditorForm>(app, "BtnSpcPreset");
+            TestApp.Run(() =>
+            {
+                Find<CheckBox>(editor, "chkSwitchDevice").Checked = true;
+                var devices = Find<ComboBox>(editor, "cmbSwitchDevices");
+                devices.SelectedItem = devices.Items.Cast<DDSoundOuputDeviceEntry>().Single(d => d.ID == TestApp.Headphones);
+                Find<CheckBox>(editor, "chkSetMasterVol").Checked = true;
+                Find<RadioButton>(editor, "radMasterVolModeDecrease").Checked = true;
+                Find<DecimalSpinner>(editor, "nupMasterVol").SetValue(15);
+                Find<CheckBox>(editor, "chkSetMasterMute").Checked = true;
+                Find<RadioButton>(editor, "radMasterVolUnmute").Checked = true;
+                Find<Button>(editor, "btnOk").PerformClick();
+            });
+            TestApp.WaitFor(() => editor.IsDisposed);
+            TestApp.Run(() => Find<Button>(app.Form, "BtnSave").PerformClick());
+            Preset stored = SettingsIO.SpecialHotkeys.Single().Preset;
+            Assert.Equal((true, TestApp.Headphones, true, MasterVolumeMode.Decrease, 15m, true, false, true),
+                (stored.CkSwitchDevice, stored.SwitchToDeviceId, stored.CkChangeMasterVol, stored.MasterVolumeMode, stored.MasterVolume, stored.CkChangeMasterMute, stored.RadMasterVolMute, stored.RadMasterVolUnmute));
+        }
+    }
+
+    [Fact]
+    public void HybridDialogValuesAreStoredForTheDeviceAndUsedByAHybridHold()
+    {
+        using (var app = new TestApp(() =>
+        {
+            SettingsIO.HkVolumeIncrease = TestApp.Keys(HotkeysConstants.KHkVolumeIncrease, Keys.F5);
+            SettingsIO.VolumeBehaviours[TestApp.Speakers] = new VolumeBehaviourSettings { VolumeBehaviourMode = VolumeBehaviourMode.Hybrid };
+        }).Start())
+        {
+            HybridVolumeForm dialog = OpenDialog<HybridVolumeForm>(app, "BtnHybrid");
+            Func<string, DecimalSpinner> field = name => (DecimalSpinner)typeof(HybridVolumeForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+            TestApp.Run(() =>
+            {
+                field("firstStepsUpDown").SetValue(10);
+                field("delayUpDown").SetValue(200);
+                field("stepsUpDown").SetValue(5);
+                field("intervalUpDown").SetValue(100000);
+                Find<Button>(dialog, "save").PerformClick();
+            });
+            TestApp.WaitFor(() => dialog.IsDisposed);
+            VolumeBehaviourSettings stored = SettingsIO.VolumeBehaviours[TestApp.Speakers];
+            Assert.Equal((10m, 200, 5m, 100000), (stored.NbVolumeHybridFirstSteps, stored.NbVolumeHybridFirstInterval, stored.NbVolumeHybridSteps, stored.NbVolumeHybridInterval));
+            // The first step at once, one further step after the delay, none after that.
+            TestApp.Press("F5", 700);
+            Assert.Equal(0.65f, app.Level(TestApp.Speakers), 3);
+        }
+    }
+
+    [Fact]
+    public void ToggleOsdHotkeyMovesTheSelectionBetweenTheMasterAndTheAppRow()
+    {
+        using (var app = new TestApp(() =>
+        {
+            SettingsIO.HkToggleOSD = TestApp.Keys(HotkeysConstants.KHkToggleOSD, Keys.F10);
+            SettingsIO.OSDVolumeSettings.OSDVCkEnableSwitchSound = false;
+            SettingsIO.OSDVolumeSettings.OSDVisuals.NbHideIn = 5000;
+        }).Start())
+        {
+            TestApp.Press("F10");
+            TestApp.WaitFor(() => app.Form.Osd.AppTracks.Count == 1 && app.OsdVisible);
+            Assert.Equal(-1, TestApp.Run(() => app.Form.Osd.SelectedIndex));
+            TestApp.Press("F10");
+            TestApp.WaitFor(() => app.Form.Osd.SelectedIndex == 0 && app.Form.Osd.SelectedSession != null);
+            TestApp.Press("F10");
+            TestApp.WaitFor(() => app.Form.Osd.SelectedIndex == -1 && app.Form.Osd.SelectedSession == null);
+        }
+    }
+
+    [Fact]
+    public void DraggingAnAppSliderOnTheClickableOsdSetsItsLevelAndClickingItsIconMutesIt()
+    {
+        using (var app = new TestApp(() =>
+        {
+            SettingsIO.HkVolumeIncrease = TestApp.Keys(HotkeysConstants.KHkVolumeIncrease, Keys.F5);
+            SettingsIO.OSDVolumeSettings.OSDVCkClickable = true;
+            SettingsIO.OSDVolumeSettings.OSDVisuals.NbHideIn = 5000;
+        }).Start())
+        {
+            TestApp.Press("F5");
+            TestApp.WaitFor(() => app.Form.Osd.AppTracks.Count == 1 && app.OsdVisible);
+            OsdVolumeSlider track = TestApp.Run(() => app.Form.Osd.AppTracks.Values.Single());
+            Func<string, int> at = name => (int)typeof(OsdVolumeSlider).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(track);
+            Rectangle osd = TestApp.Run(() => app.Form.Osd.Overlay.Bounds);
+            int rowY = osd.Y + at("iTrackY") + at("iClickableHeight") / 2;
+            Func<int, int> trackX = percent => osd.X + at("iTrackX") + at("iTrackWidth") * percent / 100;
+            TestApp.Xdotool("mousemove " + trackX(20) + " " + rowY + " mousedown 1");
+            Thread.Sleep(200);
+            TestApp.Xdotool("mousemove " + trackX(70) + " " + rowY);
+            Thread.Sleep(200);
+            TestApp.Xdotool("mouseup 1");
+            Func<AudioSessionInfo> session = () => app.Form.Osd.AppSessions.Values.Single();
+            TestApp.WaitFor(() => Math.Abs(session().GetVolumeControl().Volume - 0.7f) < 0.011f);
+            Assert.False(TestApp.Run(() => session().GetVolumeControl().Mute));
+            TestApp.Xdotool("mousemove " + (osd.X + at("iClickableX") + app.Form.Osd.Resources.TextPadding + OsdRenderer.IconSize / 2) + " " + rowY + " click 1");
+            TestApp.WaitFor(() => session().GetVolumeControl().Mute);
         }
     }
 
