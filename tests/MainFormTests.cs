@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -163,6 +164,78 @@ public class MainFormTests
             Assert.False(SettingsIO.CkMuteVolumeOnZero);
             Assert.Equal(120, SettingsIO.OSDVolumeSettings.OSDPos.NbPosDistanceFromScreenEdge);
             Assert.False(TestApp.Run(() => ((CheckBox)app.Form.Controls.Find("CkMuteVolumeOnZero", true).Single()).Checked));
+        }
+    }
+
+    [Fact]
+    public void MixerHotkeyStartsTheVolumeMixer()
+    {
+        string Read(string file) { try { return File.ReadAllText(file); } catch { return ""; } }
+        using (var app = new TestApp(() => SettingsIO.HkWinVolumeMixer = TestApp.Keys(HotkeysConstants.KHkWinVolumeMixer, Keys.F10)).Start())
+        {
+            // The mixer is the SndVol.exe process that inherited this app's state file.
+            Func<Process> mixer = () => Process.GetProcesses().FirstOrDefault(p => Read("/proc/" + p.Id + "/cmdline").Contains("SndVol.exe") && Read("/proc/" + p.Id + "/environ").Contains("AUDIOSTUB_STATE=" + app.StatePath + "\0"));
+            TestApp.Press("F10");
+            TestApp.WaitFor(() => mixer() != null);
+            mixer().Kill();
+        }
+    }
+
+    [Fact]
+    public void RunFileHotkeyRunsTheFileAndLogsAMissingOne()
+    {
+        // The error log beside the exe, under the program's own (placeholder) name.
+        string log = Path.Combine(AppContext.BaseDirectory, StringLookup.LookupString(-1523886677));
+        Func<long> logLength = () => File.Exists(log) ? new FileInfo(log).Length : 0;
+        using (var app = new TestApp())
+        {
+            string script = Path.Combine(app.Folder, "run.sh"), marker = Path.Combine(app.Folder, "ran");
+            File.WriteAllText(script, "#!/bin/sh\ntouch '" + marker + "'\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            foreach (var (file, key) in new[] { (script, Keys.F11), (script + ".missing", Keys.F12) })
+                SettingsIO.SpecialHotkeys.Add(new SpecialHotkey { CkSpcRunFile = true, TbSpcFile = file, Hotkey = { Keys = { new HotkeyKey { Key = key } } } });
+            SettingsIO.Save();
+            app.Start();
+            long logged = logLength();
+            TestApp.Press("F11");
+            TestApp.WaitFor(() => File.Exists(marker));
+            Assert.Equal(logged, logLength());
+            TestApp.Press("F12");
+            TestApp.WaitFor(() => logLength() > logged);
+        }
+    }
+
+    [Fact]
+    public void SliderSetsTheDefaultDeviceLevelUpToTheCap()
+    {
+        using (var app = new TestApp(() => SettingsIO.VolumeBehaviours[TestApp.Speakers] = new VolumeBehaviourSettings { CkCapMaxVol = true, NbCapMaxVol = 60 }).Start())
+        {
+            Rectangle track = TestApp.Run(() => app.Form.VolumeSlider.RectangleToScreen(app.Form.VolumeSlider.ClientRectangle));
+            int y = track.Top + track.Height / 2, x30 = track.Left + 7 + (track.Width - 14) * 3 / 10;
+            TestApp.Xdotool($"mousemove {x30} {y} click 1");
+            TestApp.WaitFor(() => Math.Abs(app.Level(TestApp.Speakers) - 0.3f) < 0.011f);
+            TestApp.Xdotool($"mousedown 1 mousemove {x30 + 20} {y} mousemove {track.Right + 50} {y} mouseup 1");
+            TestApp.WaitFor(() => Math.Abs(app.Level(TestApp.Speakers) - 0.6f) < 0.001f);
+            Assert.Equal(60, TestApp.Run(() => app.Form.VolumeSlider.GetValue()));
+        }
+    }
+
+    [Fact]
+    public void OsdSizeSetOnTheVisualsPageAndSavedSizesTheNextOsdFrame()
+    {
+        using (var app = new TestApp(Hotkeys).Start())
+        {
+            TestApp.Run(() =>
+            {
+                TabPage visuals = app.Form.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>().Single(p => p.Text == "Visuals");
+                visuals.Controls.OfType<OsdSettingsPanel>().Single().NbWidth.SetValue(420);
+                ((Button)app.Form.Controls.Find("BtnSave", true).Single()).PerformClick();
+            });
+            string frame = Path.Combine(app.FramePath, "frame-" + TestApp.Run(() => app.Form.Osd.Overlay.Handle) + ".png");
+            TestApp.Press("F9");
+            TestApp.WaitFor(() => File.Exists(frame));
+            using (var image = Image.FromStream(new MemoryStream(File.ReadAllBytes(frame))))
+                Assert.Equal(421, image.Width);
         }
     }
 
