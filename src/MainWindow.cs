@@ -55,6 +55,8 @@ public class MainForm : Form
         Audio = new VolumeController(this);
         Audio.VolumeBehavior = new VolumeHotkeyController(Audio);
         RebuildOutputDevices(true);
+        // VolumeController's first refresh set the slider's limit before any behaviour was known.
+        VolumeSlider.SetLimit(GetMaxVolumeLimit());
         Audio.TickSound.LoadTickSound();
         Audio.AddVolumeChangedHandler(OnVolumeChanged);
         Audio.AddDeviceLostHandler(OnDeviceLost);

@@ -253,9 +253,11 @@ public class MainFormTests
             try
             {
                 Thread.Sleep(1000);
-                Environment.SetEnvironmentVariable("UPDATE_SERVER_URL", "http://127.0.0.1:" + port + "/VolumeHotKeys/Update/");
-                using (var app = new TestApp().Start())
+                using (var app = new TestApp())
                 {
+                    // Set after the settings file is written: the address never comes from it.
+                    Environment.SetEnvironmentVariable("UPDATE_SERVER_URL", "http://127.0.0.1:" + port + "/VolumeHotKeys/Update/");
+                    app.Start();
                     Func<Form> box = () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
                     if (told)
                     {
