@@ -12,19 +12,10 @@ public sealed partial class VolumeController
     {
         // Only the role the program uses goes on: Windows notifies each role in turn, and a call
         // for another role would take the new id without reloading, so the matching call that
-        // follows would be skipped as unchanged.
-        if (role != WinApi.GetAudioRole())
-            return;
-
-        var flow = DefaultRole.None;
-        if (role == Role.Console)
-            flow = DefaultRole.Console;
-        if (role == Role.Multimedia)
-            flow = DefaultRole.Multimedia;
-        if (role == Role.Communications)
-            flow = DefaultRole.Communications;
-
-        OnDefaultDeviceChanged(deviceId, flow);
+        // follows would be skipped as unchanged. The role passed on is the active one, so the
+        // reload is unconditional, which DefaultRole.None asks for.
+        if (role == WinApi.GetAudioRole())
+            OnDefaultDeviceChanged(deviceId, DefaultRole.None);
     }
 
     /// <summary>
