@@ -19,7 +19,7 @@ public static class ApiClient
             formContent.Add(new KeyValuePair<string, string>($"serchPackageName", serchPackageName));
 
             var appInformation = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-            var AssembluVersion = appInformation.Major.ToString() + "." + appInformation.Minor.ToString() + appInformation.Build.ToString() + appInformation.Revision.ToString();
+            var AssembluVersion = appInformation.Major.ToString() + "." + appInformation.Minor.ToString() + "." + appInformation.Build.ToString() + "." + appInformation.Revision.ToString();
             formContent.Add(new KeyValuePair<string, string>($"AssemblyVersion", AssembluVersion));
 
             using var clientVersionString = new HttpClient();

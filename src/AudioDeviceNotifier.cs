@@ -85,9 +85,10 @@ public sealed class AudioDeviceNotifier : IMMNotificationClient
         // The role is passed on, so a handler may be called once per role for a single switch.
         if (flow == DataFlow.Render)
         {
-            if (this.defaultDeviceChanged != null)
+            DefaultDeviceChangedHandler handler = this.defaultDeviceChanged;
+            if (handler != null)
             {
-                this.defaultDeviceChanged(defaultDeviceId, role);
+                handler(defaultDeviceId, role);
             }
         }
     }
@@ -109,9 +110,10 @@ public sealed class AudioDeviceNotifier : IMMNotificationClient
     public void OnDeviceStateChanged(string deviceId, DeviceState newState)
     {
         // Not filtered by data flow, so state changes of capture devices are forwarded too.
-        if (this.deviceStateChanged != null)
+        DeviceStateChangedHandler handler = this.deviceStateChanged;
+        if (handler != null)
         {
-            this.deviceStateChanged(deviceId, newState);
+            handler(deviceId, newState);
         }
     }
     /// <summary>

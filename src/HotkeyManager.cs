@@ -91,7 +91,8 @@ public sealed class HotkeyManager : IDisposable
 
     /// <summary>
     /// Polling stops first because Check enumerates this list from the timer thread, and changing
-    /// the list mid-poll would throw.
+    /// the list mid-poll would throw. Stop does not wait for a poll already running, so the list
+    /// is changed under the same lock that Check holds.
     /// </summary>
     public void ClearHotkeys()
     {
@@ -100,7 +101,8 @@ public sealed class HotkeyManager : IDisposable
             this._timer.Stop();
         }
 
-        this._hotkeys.Clear();
+        lock (this._hotkeys)
+            this._hotkeys.Clear();
     }
 
     /// <summary>
@@ -116,7 +118,8 @@ public sealed class HotkeyManager : IDisposable
 
         if (hotkey != null && !string.IsNullOrEmpty(hotkey.Name) && hotkey.HasKeys)
         {
-            this._hotkeys.Add(hotkey);
+            lock (this._hotkeys)
+                this._hotkeys.Add(hotkey);
         }
     }
 
@@ -144,7 +147,8 @@ public sealed class HotkeyManager : IDisposable
         }
 
         this._timer.Dispose();
-        this._hotkeys.Clear();
+        lock (this._hotkeys)
+            this._hotkeys.Clear();
     }
 
     private void timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
@@ -166,6 +170,7 @@ public sealed class HotkeyManager : IDisposable
         Dictionary<System.Windows.Forms.Keys, bool> lastKeysPressed = new Dictionary<System.Windows.Forms.Keys, bool>();
         bool lastKeyCheck = false;
 
+        lock (this._hotkeys)
         foreach (Hotkey hotkey in this._hotkeys)
         {
             bool oldPressed = hotkey.Pressed;

@@ -14,6 +14,7 @@ public sealed class ObjectReferenceComparer : EqualityComparer<object>
         if (obj == null)
             return 0;
 
-        return obj.GetHashCode();
+        // The identity hash, to match Equals, which compares references.
+        return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj);
     }
 }

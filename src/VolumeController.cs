@@ -573,7 +573,10 @@ public sealed partial class VolumeController
             // previous id.
             MMDevice dev = DeviceEnumerator.GetDefaultAudioEndpoint(DataFlow.Render, role);
             if (dev != null)
+            {
                 DefaultDeviceId = dev.ID;
+                dev.Dispose();
+            }
         }
         catch
         {
@@ -868,7 +871,7 @@ public sealed partial class VolumeController
                     if (SettingsIO.OSDVolumeSettings.OSDVisuals.CkAppVolShowAbsValues && Devices.Count > 0 && !string.IsNullOrEmpty(deviceID) && Devices.ContainsKey(deviceID))
                     {
                         MMDevice s1 = Devices[deviceID];
-                        if (s1 != null)
+                        if (s1 != null && s1.AudioEndpointVolume.MasterVolumeLevelScalar > 0)
                             increment *= 1M / (decimal)s1.AudioEndpointVolume.MasterVolumeLevelScalar;
                     }
 
@@ -893,7 +896,7 @@ public sealed partial class VolumeController
                     }
 
                     // Receives the resulting level, not the step.
-                    forceMute = CheckAppMuteOnZero(newVolume, valsCurItem, false);
+                    forceMute = CheckAppMuteOnZero(newVolume, valsCurItem, skipMuting);
                 }
                 #endregion
             }
@@ -1004,7 +1007,7 @@ public sealed partial class VolumeController
                     if (SettingsIO.OSDVolumeSettings.OSDVisuals.CkAppVolShowAbsValues && Devices.Count > 0 && !string.IsNullOrEmpty(deviceID) && Devices.ContainsKey(deviceID))
                     {
                         MMDevice s1 = Devices[deviceID];
-                        if (s1 != null)
+                        if (s1 != null && s1.AudioEndpointVolume.MasterVolumeLevelScalar > 0)
                             decrement *= 1M / (decimal)s1.AudioEndpointVolume.MasterVolumeLevelScalar;
                     }
 
@@ -1027,7 +1030,7 @@ public sealed partial class VolumeController
                             VolumeBehavior.StopAppVolumeDownTimer();
                     }
 
-                    forceMute = CheckAppMuteOnZero(newVolume, valsCurItem, false);
+                    forceMute = CheckAppMuteOnZero(newVolume, valsCurItem, skipMuting);
                     #endregion
                 }
             }

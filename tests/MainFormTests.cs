@@ -239,6 +239,33 @@ public class MainFormTests
         }
     }
 
+    [Fact]
+    public async System.Threading.Tasks.Task UpdateQueryPostsTheVersionWithItsDots()
+    {
+        int port = 19000 + new Random().Next(1000);
+        using (var listener = new System.Net.HttpListener())
+        {
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            Environment.SetEnvironmentVariable("UPDATE_SERVER_URL", "http://127.0.0.1:" + port + "/");
+            try
+            {
+                var query = ApiClient.QueryAsync("MasterVolumeHotkeyController");
+                var request = listener.GetContextAsync();
+                Assert.Same(request, await System.Threading.Tasks.Task.WhenAny(request, System.Threading.Tasks.Task.Delay(5000)));
+                var context = await request;
+                string form = await new StreamReader(context.Request.InputStream).ReadToEndAsync();
+                context.Response.Close();
+                Assert.Contains("AssemblyVersion=" + typeof(MainForm).Assembly.GetName().Version, form);
+                await query;
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UPDATE_SERVER_URL", null);
+            }
+        }
+    }
+
     [Theory]
     [InlineData(1.5, true)]
     [InlineData(0.5, false)]
