@@ -172,9 +172,10 @@ public sealed class DecimalSpinner : Panel
 
     private void ForceMouseUp(object sender, EventArgs e)
     {
-        // Only _Holding is cleared here; any ticks that are still queued do nothing because
-        // HoldTimer_Tick checks it.
-        _Holding = false;
+        // Focus leaving ends a hold as a mouse up would, in case that mouse up is never seen; any
+        // ticks that are still queued do nothing because HoldTimer_Tick checks _Holding.
+        _UpPressed = _DownPressed = _Holding = false;
+        _HoldTimer.Stop();
     }
 
     private void HoldTimer_Tick(object sender, EventArgs e)
@@ -194,9 +195,9 @@ public sealed class DecimalSpinner : Panel
 
     private void EnforceBounds()
     {
-        // Empty text or a lone "." is left alone, so the user can clear the box or start typing a
-        // fraction.
-        if (string.IsNullOrWhiteSpace(_TextBox.Text) || _TextBox.Text == ".")
+        // Empty text, a lone "." or a lone "-" is left alone, so the user can clear the box or
+        // start typing a fraction or a negative number.
+        if (string.IsNullOrWhiteSpace(_TextBox.Text) || _TextBox.Text == "." || _TextBox.Text == "-")
             return;
 
         if (decimal.TryParse(_TextBox.Text, out decimal d))

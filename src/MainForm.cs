@@ -430,8 +430,9 @@ public static class WinApi
         try
         {
             // Asks for exactly one icon at the given index. Both the large and the small handle
-            // are filled, and only one is wrapped.
+            // are filled, only one is wrapped, and the other is destroyed.
             ExtractIconExW(fileName, iIndex, out IntPtr p_Large, out IntPtr p_Small, 1);
+            DestroyIcon(bLargeIcon ? p_Small : p_Large);
 
             return (Icon.FromHandle(bLargeIcon ? p_Large : p_Small));
         }
@@ -600,8 +601,14 @@ public sealed class ComFloatBuffer
             // Pinned so native code can write the peaks straight into the managed array. The
             // channel must be below the count, or indexing throws.
             GCHandle guk = GCHandle.Alloc(floatsToRead, GCHandleType.Pinned);
-            Marshal.ThrowExceptionForHR(_audioMeter.GetChannelsPeakValues(floatsToRead.Length, guk.AddrOfPinnedObject()));
-            guk.Free();
+            try
+            {
+                Marshal.ThrowExceptionForHR(_audioMeter.GetChannelsPeakValues(floatsToRead.Length, guk.AddrOfPinnedObject()));
+            }
+            finally
+            {
+                guk.Free();
+            }
             return floatsToRead[channel];
         }
     }

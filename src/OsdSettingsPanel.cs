@@ -275,8 +275,11 @@ public sealed partial class OsdSettingsPanel
         Df2.Font = osdFont;
         try
         {
-            if (Df2.ShowDialog() == DialogResult.OK)
+            if (Df2.ShowDialog() == DialogResult.OK && Df2.Font != osdFont)
+            {
+                osdFont?.Dispose();
                 osdFont = Df2.Font;
+            }
         }
         finally
         {
@@ -293,6 +296,7 @@ public sealed partial class OsdSettingsPanel
         {
             // Null makes SaveVisuals write a null family for this font. The two prompts are
             // independent, so either font can be reset alone.
+            osdFont?.Dispose();
             osdFont = null;
 
             MessageBox.Show(StringLookup.LookupString(-1523897300), StringLookup.LookupString(-1523897203),
@@ -303,6 +307,7 @@ public sealed partial class OsdSettingsPanel
             MessageBox.Show(StringLookup.LookupString(-1523897167), StringLookup.LookupString(-1523896502),
                 MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk) == DialogResult.Yes)
         {
+            osdSmallFont?.Dispose();
             osdSmallFont = null;
 
             MessageBox.Show(StringLookup.LookupString(-1523896461), StringLookup.LookupString(-1523897203),
@@ -323,8 +328,11 @@ public sealed partial class OsdSettingsPanel
         Df2.Font = osdSmallFont;
         try
         {
-            if (Df2.ShowDialog() == DialogResult.OK)
+            if (Df2.ShowDialog() == DialogResult.OK && Df2.Font != osdSmallFont)
+            {
+                osdSmallFont?.Dispose();
                 osdSmallFont = Df2.Font;
+            }
         }
         finally
         {

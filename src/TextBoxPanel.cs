@@ -129,7 +129,7 @@ public sealed class TextBoxPanel : Panel
 
     /// <summary>
     /// Making it read-only also takes the box out of the tab order, clears the active form's
-    /// focused control and dims the text.
+    /// focused control and dims the text; making it editable again puts both back.
     /// </summary>
     public void SetReadOnly(bool value)
     {
@@ -141,6 +141,11 @@ public sealed class TextBoxPanel : Panel
             if (Form.ActiveForm != null) Form.ActiveForm.ActiveControl = null;
             // Dim the foreground color as the text is no longer editable.
             this.textBoxTextInput.ForeColor = ThemeColors.Gray80;
+        }
+        else
+        {
+            this.textBoxTextInput.TabStop = true;
+            this.textBoxTextInput.ForeColor = ThemeColors.BlackTertiary;
         }
     }
 

@@ -39,7 +39,7 @@ public sealed class VolumeOsdForm : LayeredForm, IMessageFilter
         {
             var bestRemainder = maxOpacity;
             var bestInterval = 10;
-            for (var interval = 10; interval <= 30; interval++)
+            for (var interval = 10; interval <= 30 && interval <= fadeTime; interval++)
             {
                 var steps = fadeTime / interval;
                 var remainder = opacity - maxOpacity / steps * steps;
@@ -51,7 +51,8 @@ public sealed class VolumeOsdForm : LayeredForm, IMessageFilter
             }
 
             fadeInterval = bestInterval;
-            fadeStep = maxOpacity / (fadeDuration / fadeInterval);
+            // A fade shorter than one interval is a single step.
+            fadeStep = maxOpacity / Math.Max(1, fadeDuration / fadeInterval);
             // Keeps the fade moving when there are more steps than maxOpacity.
             if (fadeStep < 1)
                 fadeStep = 1;
@@ -63,8 +64,8 @@ public sealed class VolumeOsdForm : LayeredForm, IMessageFilter
         StartPosition = FormStartPosition.Manual;
         this.Location = new Point(x, y);
         this.Size = new Size(width, height);
-        // The whole overlay is drawn into this bitmap and pushed to the window in one call. Its
-        // size is fixed here.
+        // The whole overlay is drawn into this bitmap and pushed to the window in one call. It is
+        // made anew when MoveAndResize changes the size.
         osdBitmap = new Bitmap(this.Width, this.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
         osdGraphics = Graphics.FromImage(osdBitmap);
         IsInitialized = true;
@@ -161,6 +162,13 @@ public sealed class VolumeOsdForm : LayeredForm, IMessageFilter
     {
         this.Location = new Point(x, y);
         this.Size = new Size(width, height);
+        if (!IsDisposed && osdBitmap.Size != this.Size)
+        {
+            osdGraphics.Dispose();
+            osdBitmap.Dispose();
+            osdBitmap = new Bitmap(this.Width, this.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            osdGraphics = Graphics.FromImage(osdBitmap);
+        }
     }
 
     public void AddMouseDownHandler(MouseEventHandler handler)
@@ -289,7 +297,9 @@ public sealed class VolumeOsdForm : LayeredForm, IMessageFilter
 
     private void OsdMouseUp(object sender, MouseEventArgs e)
     {
-        if (e.Button == System.Windows.Forms.MouseButtons.Left)
+        // Only the release of a press on the OSD counts; every other release in the app reaches
+        // this handler too.
+        if (e.Button == System.Windows.Forms.MouseButtons.Left && IsPressed)
         {
             IsPressed = false;
             // Restarts the full display interval from the moment of release, not from the original

@@ -133,10 +133,12 @@ public class MainFormTests
         }
     }
 
-    [Fact]
-    public void ShowOsdHotkeyKeepsTheOsdUpWhileHeldAndItHidesAfterRelease()
+    [Theory]
+    [InlineData(200)]
+    [InlineData(5)]
+    public void ShowOsdHotkeyKeepsTheOsdUpWhileHeldAndItHidesAfterRelease(int fadeMs)
     {
-        using (var app = new TestApp(() => { Hotkeys(); SettingsIO.OSDVolumeSettings.OSDVisuals.NbHideIn = 300; }).Start())
+        using (var app = new TestApp(() => { Hotkeys(); SettingsIO.OSDVolumeSettings.OSDVisuals.NbHideIn = 300; SettingsIO.OSDVolumeSettings.OSDVisuals.NbFadeOutDuration = fadeMs; }).Start())
         {
             TestApp.Xdotool("keydown F9");
             TestApp.WaitFor(() => app.OsdVisible);
@@ -234,8 +236,12 @@ public class MainFormTests
             string frame = Path.Combine(app.FramePath, "frame-" + TestApp.Run(() => app.Form.Osd.Overlay.Handle) + ".png");
             TestApp.Press("F9");
             TestApp.WaitFor(() => File.Exists(frame));
+            // The app rows shown are fewer than the rows the OSD is first sized for, so the frame
+            // must follow the window's shrunken height.
+            TestApp.WaitFor(() => app.Form.Osd.AppTracks.Count == 1);
+            Thread.Sleep(300);
             using (var image = Image.FromStream(new MemoryStream(File.ReadAllBytes(frame))))
-                Assert.Equal(421, image.Width);
+                Assert.Equal((421, TestApp.Run(() => app.Form.Osd.Overlay.Height)), (image.Width, image.Height));
         }
     }
 

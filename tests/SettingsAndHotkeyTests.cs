@@ -122,16 +122,18 @@ public class SettingsAndHotkeyTests
     {
         using (var app = new TestApp().Start())
         {
-            var typed = TestApp.Run(() =>
+            Func<Func<DecimalSpinner>, string, string, (decimal, string)> type = (find, first, second) => TestApp.Run(() =>
             {
-                var spinner = (DecimalSpinner)app.Form.Controls.Find("NbVolumeSharpSteps", true).First();
+                var spinner = find();
                 var box = spinner.Controls.OfType<TextBox>().Single();
                 box.SelectAll();
-                box.SelectedText = "2";
-                box.SelectedText = "5";
+                box.SelectedText = first;
+                box.SelectedText = second;
                 return (spinner.GetCurrentValue(), box.Text);
             });
-            Assert.Equal((25m, "25"), typed);
+            Assert.Equal((25m, "25"), type(() => (DecimalSpinner)app.Form.Controls.Find("NbVolumeSharpSteps", true).First(), "2", "5"));
+            // A spinner that takes negative numbers keeps a typed minus sign.
+            Assert.Equal((-5m, "-5"), type(() => app.Form.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>().SelectMany(p => p.Controls.OfType<OsdSettingsPanel>()).Single().NbSpacing, "-", "5"));
         }
     }
 }
